@@ -1,0 +1,21 @@
+using SolsaTec.Shared;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace SolsaTec.Client.Pages.AldaLor;
+
+[ Authorize ]
+[ Route( "/redoaksso/{context?}" ) ]
+public partial class RedOakSSOAuto : ComponentBase
+{
+	protected override void BuildRenderTree( RenderTreeBuilder __builder )
+	{
+		__builder.OpenComponent<SSOAuto>( 0 );
+		__builder.AddAttribute( 1, "SsoType", BIFSSSOType.RedOakSSO );
+		__builder.AddAttribute( 2, "Context", Context );
+		__builder.CloseComponent();
+	}
+
+	[Parameter] public string? Context { get; set; }
+}

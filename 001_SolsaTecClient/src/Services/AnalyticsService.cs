@@ -1,0 +1,323 @@
+using System;
+using System.Net.Http.Json;
+using BIPolicy.DTO.Models;
+using SolsaTec.Client.Services.Interfaces;
+using BIPolicy.DTO.Pagination;
+using System.Collections.Generic;
+using BICommission.DTO;
+using System.Threading.Tasks;
+using SolsaTec.Shared;
+using SolsaTec.Shared.Services;
+
+namespace SolsaTec.Client.Services
+{
+    public class AnalyticsService : IAnalyticsService
+    {
+        private readonly IClientConfigurationService _clientConfigurationService;
+        public HttpClient _Http { get; }
+        public AnalyticsService(HttpClient http, IClientConfigurationService clientConfigurationService)
+        {
+            _clientConfigurationService = clientConfigurationService;
+            _Http = http;
+        }
+
+        #region Metrics
+        public async Task<UniqueProducingAgents> GetUniqueProducingAgentCount(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/UniqueProducingAgentCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/UniqueProducingAgentCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<UniqueProducingAgents>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        public async Task<AverageDaysToIssue> GetAverageDaysToIssue(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/AverageDaysToIssue?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/AverageDaysToIssue?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AverageDaysToIssue>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<AverageCaseSize> GetAverageCaseSize(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/AverageCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/AverageCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AverageCaseSize>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<TopProducts>> GetTopProducts(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/TopProducts?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/TopProducts?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<TopProducts>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<TopProducers>> GetTopProducers(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/TopProducers?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/TopProducers?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<TopProducers>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region Summary
+        public async Task<List<SubmittedPremium>> GetSubmittedPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/SubmittedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/SubmittedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<SubmittedPremium>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<IssuedPremium>> GetIssuedPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/IssuedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/IssuedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<IssuedPremium>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        public async Task<PendingPremium> GetPendingPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/PendingPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/PendingPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<PendingPremium>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region Revenue
+        public async Task<AnalyticsDTO> GetRevenueTotals(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/RevenueTotals?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/RevenueTotals?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AnalyticsDTO>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region Individual Agent Metrics
+        public async Task<List<Anniversary>> GetAgentAnniversaryCount(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/Anniversary?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/Anniversary?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<Anniversary>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<AverageDaysToIssue> GetAgentAverageDaysToIssue(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/AverageDaysToIssue?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/AverageDaysToIssue?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AverageDaysToIssue>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<AverageCaseSize> GetAgentAverageSubmittedCaseSize(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/AverageSubmittedCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/AverageSubmittedCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AverageCaseSize>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<AverageCaseSize> GetAgentAverageIssuedCaseSize(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/AverageIssuedCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/AverageIssuedCaseSize?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<AverageCaseSize>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<CountByCarrier>> GetAgentIssuedPolicyCount(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/IssuedPolicyCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/IssuedPolicyCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<CountByCarrier>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<CountByCarrier>> GetAgentSubmittedPolicyCount(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/SubmittedPolicyCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/SubmittedPolicyCount?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<CountByCarrier>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<SubmittedPremium>> GetAgentSubmittedPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/SubmittedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/SubmittedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<SubmittedPremium>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<List<IssuedPremium>> GetAgentIssuedPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/IssuedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/IssuedPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<List<IssuedPremium>>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<PendingCount> GetAgentPendingPolicyCount(List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<PendingCount>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public async Task<PendingPremium> GetAgentPendingPremium(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            try
+            {
+                var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
+                    ? $"{_Http.BaseAddress}/Direct/Agent/PendingPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}"
+                    : $"{_Http.BaseAddress}/Agent/PendingPremium?{CreateQueryString(startDate, endDate, linesOfBusiness)}";
+                return await _Http.GetFromJsonAsync<PendingPremium>(requestUrl);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region Private
+        private string CreateQueryString(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
+        {
+            var linesOfBusinessQuery = "lineOfBusiness=" + string.Join("&lineOfBusiness=", linesOfBusiness);
+            return $"startDate={startDate:yyyy-MM-dd}&endDate={endDate:yyyy-MM-dd}&{linesOfBusinessQuery}";
+        }
+        #endregion
+    }
+}

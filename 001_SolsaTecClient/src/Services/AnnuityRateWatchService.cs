@@ -1,0 +1,35 @@
+using SolsaTec.Client.Services.Interfaces;
+using SolsaTec.Shared;
+
+namespace SolsaTec.Client.Services
+{
+    public class AnnuityRateWatchService : IAnnuityRateWatchService
+    {
+        public HttpClient _Http { get; }
+        private static readonly string _Url = "https://members.annuityratewatch.com/alvanix/?&ptid=";
+        public AnnuityRateWatchService(HttpClient http)
+        {
+            _Http = http;
+        }
+        public async Task<string> GetUrlAsync(UserAccount userAccount)
+        {
+            var annuityRateWatchKey = await GetKeyAsync();
+            var annuityRateWatchPtid = userAccount.SupportedUser_PrimaryEmail ?? userAccount.PrimaryEmail;
+            return _Url + annuityRateWatchPtid + "&key=" + annuityRateWatchKey;
+        }
+
+        private async Task<string> GetKeyAsync()
+        {
+            try
+            {
+                return await _Http.GetStringAsync($"{_Http.BaseAddress}/v2/Key");
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+
+    }
+}

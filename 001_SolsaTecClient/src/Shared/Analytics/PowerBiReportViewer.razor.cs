@@ -1,0 +1,129 @@
+using SolsaTec.Client.Services;
+using SolsaTec.Shared.PowerBI;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
+
+namespace SolsaTec.Client.Shared.Analytics;
+
+[Authorize]
+public partial class PowerBiReportViewer
+{
+    enum ReportLayout
+    {
+        Master,
+        MobilePortrait,
+        MobileLandscape
+    }
+
+    bool _isMobile;
+    bool _isPortrait;
+    string? _errorMessage;
+    ReportDTO _report;
+    ElementReference _reportContainer;
+    ReportLayout _currentLayout = default;
+
+    private static Action _renderedAction;
+
+
+    [Parameter]
+    public bool ShowNavigation { get; set; }
+    [Parameter]
+    public int ReportId { get; set; }
+    [Inject]
+    private IPowerBiCatalogService PowerBiCatalogService { get; set; }
+    [Inject]
+    private ILogger<PowerBIReport> Logger { get; set; }
+    [Inject]
+    private IJSRuntime JSRuntime { get; set; }
+
+    protected override async Task OnInitializedAsync()
+    {
+        await base.OnInitializedAsync();
+        _renderedAction = Rendered;
+
+        await JSRuntime.InvokeVoidAsync("PowerBIFunctions.preload");
+    }
+
+    void UpdateIsMobile(bool isMobile)
+    {
+        _isMobile = isMobile;
+        InvokeAsync(UpdateLayout);
+    }
+
+    void UpdateIsPortrait(bool isPortrait)
+    {
+        _isPortrait = isPortrait;
+        InvokeAsync(UpdateLayout);
+    }
+
+    async Task SetTokenExpirationListenerAsync()
+    {
+        var ms = (_report.TokenExpiration.Subtract(DateTime.UtcNow).TotalMilliseconds) - 2 * 60 * 1000; // 2 minutes early
+        var noTime = ((int)ms) < 0;
+        if (noTime)
+        {
+            await UpdateToken();
+        }
+        else
+        {
+            TimeSpan tokenExpiresIn = new(0, 0, 0, 0, (int)ms);
+            await Task.Delay(tokenExpiresIn).ContinueWith(async (_) =>
+            {
+                await UpdateToken();
+                SetTokenExpirationListenerAsync(); // Resets the listener for refreshed token 
+            });
+        }
+    }
+
+    async Task UpdateToken()
+    {
+        var report = await PowerBiCatalogService.GetReport(_report.Report.ReportId);
+        if (report != null)
+        {
+            _report.Token = report.Token;
+        }
+        await JSRuntime.InvokeVoidAsync("PowerBIFunctions.updateToken", _reportContainer, _report.Token);
+    }
+
+    async Task UpdateLayout()
+    {
+        var layout = GetLayout();
+        if (_currentLayout == layout)
+        {
+            return;
+        }
+
+        Logger.LogInformation("Updating Report from {currentLayout} to {newLayout}", _currentLayout, layout);
+
+        await JSRuntime.InvokeVoidAsync("PowerBIFunctions.updateLayout", _reportContainer, layout.ToString("g"));
+
+        _currentLayout = layout;
+    }
+
+    private ReportLayout GetLayout()
+    {
+        var layout = ReportLayout.Master;
+        if (_isMobile)
+        {
+            layout = _isPortrait ? ReportLayout.MobilePortrait : ReportLayout.MobileLandscape;
+        }
+
+
+        return layout;
+    }
+
+    private bool _reportIsRendered;
+    private void Rendered()
+    {
+        _reportIsRendered = true;
+        StateHasChanged();
+    }
+
+    [JSInvokable]
+    public static async Task RenderedCallback()
+    {
+        _renderedAction?.Invoke();
+    }
+
+}

@@ -1,0 +1,10 @@
+using Microsoft.AspNetCore.Components;
+
+namespace SolsaTec.Client.Shared.Navigation
+{
+    public class MenuItemBase : ComponentBase
+    {
+        [Parameter]
+        public string Icon { get; set; }
+    }
+}

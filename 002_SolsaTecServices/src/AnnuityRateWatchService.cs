@@ -1,0 +1,34 @@
+using SolsaTec.Shared;
+using SolsaTec.Shared.Services;
+
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+
+
+namespace SolsaTec.Services;
+
+public class AnnuityRateWatchService : IAnnuityRateWatchService
+{
+    public HttpClient _Http { get; }
+
+    public AnnuityRateWatchService(HttpClient http) =>
+        _Http = http;
+
+
+    public async Task<string> GetUrlAsync(UserAccount userAccount)
+    {
+        var key = await GetKeyAsync();
+        var email = userAccount.SupportedUser_PrimaryEmail ?? userAccount.PrimaryEmail;
+        return _Url + email + "&key=" + key;
+    }
+
+    private async Task<string> GetKeyAsync()
+    {
+        try
+        {
+            return await _Http.GetStringAsync($"{_Http.BaseAddress}/v2/Key");
+        }
+        catch (AccessTokenNotAvailableException ex) { return null; }
+    }
+
+    private static readonly string _Url = "https://members.annuityratewatch.com/alvanix/?&ptid=";
+}

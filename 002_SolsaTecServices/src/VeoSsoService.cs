@@ -1,0 +1,32 @@
+using AldaLorApiGateway.DTO;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading.Tasks;
+
+namespace SolsaTec.Services
+{
+    public class VeoSsoService : IVeoSsoService
+    {
+        public HttpClient _Http { get; }
+
+        public VeoSsoService(HttpClient http)
+        {
+            _Http = http;
+        }
+
+        public async Task<SsoResponseDTO> GetVeoTokenAsync(string request, string sessiontarget = "", string referenceid = "")
+        {
+            try
+            {
+                var url = $"{_Http.BaseAddress}/v2veosso?" +
+                    $"request={request}&sessiontarget={sessiontarget}&referenceid={referenceid}";
+                return await _Http.GetFromJsonAsync<SsoResponseDTO>(url);
+            }
+            catch (AccessTokenNotAvailableException ex)
+            {
+                return new SsoResponseDTO();
+            }
+        }
+    }
+}

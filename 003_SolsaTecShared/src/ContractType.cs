@@ -1,0 +1,8 @@
+namespace SolsaTec.Shared
+{
+    public enum ContractType
+    {
+        Agent,
+        Agency
+    }
+}

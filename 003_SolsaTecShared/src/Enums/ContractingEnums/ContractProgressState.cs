@@ -1,0 +1,9 @@
+namespace SolsaTec.Shared.Enums.ContractingEnums;
+
+public enum ContractProgressState
+{
+    Received = 1,
+    InitialReview,
+    CarrierReview,
+    Results
+}

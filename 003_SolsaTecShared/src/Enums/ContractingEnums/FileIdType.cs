@@ -1,0 +1,8 @@
+namespace SolsaTec.Shared.Enums.ContractingEnums;
+
+public enum FileIdType
+{
+    Unknown,
+    RequirementId,
+    DocumentId
+}

@@ -1,0 +1,9 @@
+namespace SolsaTec.Shared.Enums.ContractingEnums;
+
+public enum UserRoleLevel
+{
+    Undefined,
+    Wholesaler,
+    SubShop,
+    Agent
+}

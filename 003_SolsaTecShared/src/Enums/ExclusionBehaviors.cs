@@ -1,0 +1,8 @@
+namespace SolsaTec.Shared.Enums
+{
+    public enum ExclusionBehaviors
+    {
+        Exclude = 1,
+        RemoveExclusion = 2,
+    }
+}

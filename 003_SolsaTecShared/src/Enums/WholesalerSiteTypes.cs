@@ -1,0 +1,10 @@
+namespace SolsaTec.Shared.Enums
+{
+    public enum WholesalerSiteTypes
+    {
+        Internal = 1,
+        GARVOLIN,
+        Wholesaler,
+        Demo
+    }
+}

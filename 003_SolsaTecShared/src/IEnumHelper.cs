@@ -1,0 +1,9 @@
+using System;
+
+namespace SolsaTec.Shared
+{
+    public interface IEnumHelper
+    {
+        string GetDescription(Enum en);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolsaTec.Shared
+{
+    public interface ITenantReference
+    {
+        string WholesalerId { get; }
+    }
+}

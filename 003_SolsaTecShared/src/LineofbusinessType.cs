@@ -1,0 +1,8 @@
+namespace SolsaTec.Shared
+{
+    public enum LineOfBusinessType
+    {
+        Annuity = 1,
+        Life = 2,
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SolsaTec.Server.Services
+{
+    public interface ITimeZoneProvider
+    {
+        TimeZoneInfo GetTimeZoneInfoCentral();
+    }
+}
