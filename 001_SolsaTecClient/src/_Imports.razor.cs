@@ -3,6 +3,6 @@ using Microsoft.AspNetCore.Authorization;
 
 namespace SolsaTec.Client {
   [Authorize]
-  public class _Imports : ComponentBase {
+  public partial class _Imports {
   }
 }

@@ -1,4 +1,5 @@
 using SolsaTec.Client.Services.Interfaces;
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;
 
 namespace SolsaTec.Client.Services

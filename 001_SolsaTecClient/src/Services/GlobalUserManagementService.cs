@@ -1,4 +1,5 @@
 using SolsaTec.Client.Services.Interfaces;
+using SolsaTec.Services;
 
 namespace SolsaTec.Client.Services
 {

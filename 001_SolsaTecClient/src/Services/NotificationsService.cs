@@ -1,3 +1,4 @@
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Helpers;
 using SolsaTec.Shared.OpenApiClients.Notifications;

@@ -3,7 +3,7 @@ namespace SolsaTec.Shared.Enums
     public enum PermissionRole
     {
         Agent = 1,
-        SubShopPrincipal = WholesalerRole.SubShopPrincipal,
-        OfficeAdmin = WholesalerRole.OfficeAdmin,
+        SubShopPrincipal = (int)WholesalerRole.SubShopPrincipal,
+        OfficeAdmin = (int)WholesalerRole.OfficeAdmin,
     }
 }

@@ -5,6 +5,12 @@ namespace SolsaTec.Shared.Enums
         Internal = 1,
         GARVOLIN,
         Wholesaler,
-        Demo
+        Demo,
+        Direct,
+        LanreLor,
+        Agent,
+        Analytics,
+        BrokersFinancial,
+        LiveSite = BrokersFinancial
     }
 }

@@ -1,12 +1,9 @@
-using SolsaTec.Client.Exceptions;
 using SolsaTec.Client.Interop;
-using SolsaTec.Client.Services.CommissionsService;
 using SolsaTec.Client.Services.Interfaces;
 using SolsaTec.Client.Shared;
 using SolsaTec.Client.Shared.Cards;
 using SolsaTec.Client.Shared.Exports;
 using SolsaTec.Client.Shared.Grids;
-using SolsaTec.Client.Shared.Properties;
 using SolsaTec.Shared.Components.Inputs;
 using SolsaTec.Shared.Services;
 using BICommission.DTO;
@@ -35,7 +32,6 @@ using Telerik.Blazor;
 using System.IO;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FeatureManagement;
-using SolsaTec.Client.Services.Interfaces.CommissionsService;
 
 namespace SolsaTec.Client.Pages.Commissions
 {
@@ -158,7 +154,7 @@ namespace SolsaTec.Client.Pages.Commissions
             builder.OpenComponent<BusinessBuilderDateRangePicker>(20);
             builder.AddAttribute(21, "OnSubmitButtonClicked", EventCallback.Factory.Create(this, SubmitButtonClicked));
             builder.AddAttribute(22, "DateRange", _dateRange);
-            builder.AddAttribute(23, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => _dateRange = value));
+            builder.AddAttribute(23, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => { _dateRange = value; (dateRange.StartDate, dateRange.EndDate) = (value?.Start, value?.End); }));
             builder.CloseComponent();
             builder.CloseElement();
         }
@@ -321,12 +317,13 @@ namespace SolsaTec.Client.Pages.Commissions
             public DateTime? EndDate { get; set; }
         }
 
-        private DateRange dateRange { get; set; }
+        private DateRange dateRange { get; set; } = new() { StartDate = FirstOfMonth, EndDate = DateTime.Today };
 
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
 
-        private MudBlazor.DateRange _dateRange { get; set; } = new();
+        private MudBlazor.DateRange _dateRange { get; set; } = new(FirstOfMonth, DateTime.Today);
+        private static DateTime FirstOfMonth => new(DateTime.Today.Year, DateTime.Today.Month, 1);
 
         protected async Task SubmitButtonClicked()
         {

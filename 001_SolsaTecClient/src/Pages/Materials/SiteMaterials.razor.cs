@@ -135,7 +135,14 @@ public partial class SiteMaterials
     {
         _isLoading = true;
 
-        materialDescriptor = MaterialDescriptors.Single(x => x.MaterialType == _materialCategory);
+        materialDescriptor = MaterialDescriptors.SingleOrDefault(x => x.MaterialType == _materialCategory);
+        if (!materialTypeExists || materialDescriptor is null)
+        {
+            // Not a category of this page (e.g. training): nothing at this address.
+            materialTypeExists = false;
+            _isLoading = false;
+            return;
+        }
         _materials = await _materialService.ListMaterials(_materialCategory, _thumbnailHeight, _thumbnailWidth);
         _filteredMaterials = _materials;
         var demoFlyer = _filteredMaterials.SingleOrDefault(x => x.DisplayName.Equals("Accessing the Business Builder Demo Site", StringComparison.OrdinalIgnoreCase));

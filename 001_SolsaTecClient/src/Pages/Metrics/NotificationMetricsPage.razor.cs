@@ -145,7 +145,7 @@ namespace SolsaTec.Client.Pages.Metrics
                 builder.AddMarkupContent(60, "\n           ");
                 builder.OpenElement(61, "div");
                 builder.AddAttribute(62, "class", "value");
-                builder.AddContent(63, subscription.Value.EmailEnabled);
+                builder.AddContent(63, subscription.Value.UniqueSubscribersEnabled);
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -159,7 +159,7 @@ namespace SolsaTec.Client.Pages.Metrics
                 builder.AddMarkupContent(70, "\n           ");
                 builder.OpenElement(71, "div");
                 builder.AddAttribute(72, "class", "value");
-                builder.AddContent(73, subscription.Value.UniqueSubscribersEnabled);
+                builder.AddContent(73, subscription.Value.EmailEnabled);
                 builder.CloseElement();
                 builder.CloseElement();
 

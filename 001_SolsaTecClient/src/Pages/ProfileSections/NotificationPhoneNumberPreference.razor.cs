@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using SolsaTec.Client.Services;
 using SolsaTec.Shared;
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared.OpenApiClients;
 using SolsaTec.Shared.OpenApiClients.Notifications;
 using Microsoft.AspNetCore.Authorization;

@@ -2,6 +2,7 @@ using BrokersFinancialApiGateway.DTO.Contracts.WholesalerContactCenter;
 using SolsaTec.Client.Authorization;
 using SolsaTec.Client.Services;
 using SolsaTec.Shared;
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared.Enums;
 using SolsaTec.Shared.Helpers;
 using SolsaTec.Shared.OpenApiClients.Notifications;

@@ -1,5 +1,6 @@
 using SolsaTec.Client.Services;
 using SolsaTec.Shared;
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared.OpenApiClients.Notifications;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -16,7 +16,6 @@ using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Components.Inputs;
 using SolsaTec.Shared.OpenApiClients.Policies;
-using SolsaTec.Shared.OpenApiClients.Quote;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -303,8 +302,7 @@ namespace SolsaTec.Client.Pages.Reports
             {
                 _cases = await ReportClient.ListInforceCasesForAgentAsync(LineOfBusinessType.LIFE, _userAccount.GetSessionContactId(), startDate, endDate);
             }
-            
-            if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
+            else if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
                     PermissionType.REPORT_INFORCE_BUSINESS_WHOLESALER,
                     PermissionType.REPORT_INFORCE_BUSINESS_REGIONAL_DIRECTOR
                 ))

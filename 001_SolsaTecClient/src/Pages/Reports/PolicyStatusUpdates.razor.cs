@@ -4,7 +4,6 @@ using SolsaTec.Client.Authorization;
 using SolsaTec.Client.Interop;
 using SolsaTec.Client.Pages.Reports.Components;
 using SolsaTec.Client.Services;
-using SolsaTec.Client.Services.Gateway;
 using SolsaTec.Client.Services.Interfaces;
 using SolsaTec.Client.Shared;
 using SolsaTec.Client.Shared.Cards;
@@ -67,6 +66,7 @@ namespace SolsaTec.Client.Pages.Reports
         protected override async Task OnParametersSetAsync()
         {
             _isLoading = true;
+            (_authorized, _showAgentName, _cases, _showDocs) = (false, false, null, false);
             var userAccount = await UserProvider.GetCurrentUser();
 
             MapLineOfBusiness();
@@ -301,6 +301,7 @@ namespace SolsaTec.Client.Pages.Reports
             builder.OpenElement(53, "div");
             builder.AddAttribute(54, "class", "col p-0");
             builder.OpenComponent<PolicyStatusGrid>(56);
+            builder.SetKey(_lineOfBusiness);
             builder.AddAttribute(57, "Cases", _cases);
             builder.AddAttribute(58, "ShowAgentName", _showAgentName);
             builder.AddAttribute(59, "LineOfBusiness", _lineOfBusiness);

@@ -6,6 +6,7 @@ using BIApiGateway.DTO;
 using BIPermissions.Models;
 using BIUsers.Authorization.Blazor;
 using SolsaTec.Client.Services;
+using SolsaTec.Services;
 using SolsaTec.Client.Shared.Grids;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -1,10 +1,10 @@
 using SolsaTec.Shared;
-using AldaLorApiGateway.DTO;
+using BrokersFinancialApiGateway.DTO;
+using UserManagementUserDTO = BrokersFinancialApiGateway.DTO.UserManagementUserDTO;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using SolsaTec.Client.Models;
-using BIApiGateway.DTO;
 using SolsaTec.Server.Services;
 using Blazored.Toast.Configuration;
 using SolsaTec.Shared.OpenApiClients.IdentityServer;

@@ -1,6 +1,6 @@
 using BrokersFinancialApiGateway.DTO;
 using SolsaTec.Client.Models;
-using SolsaTec.Client.Pages.Broker;
+using SolsaTec.Client.Shared.AldaLor;
 using SolsaTec.Client.Services;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Services;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using SolsaTec.Shared.BrokersFinancial.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -2,7 +2,7 @@ using SolsaTec.Client.Services.Interfaces;
 using SolsaTec.Client.Shared.Cards;
 using SolsaTec.Client.Shared.Grids;
 using SolsaTec.Shared.Services;
-using AldaLorApiGateway.DTO;
+using BrokersFinancialApiGateway.DTO;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,9 +1,10 @@
 using Blazored.Toast.Services;
-using AldaLorApiGateway.DTO;
+using BrokersFinancialApiGateway.DTO;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.FeatureManagement;
+using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using SolsaTec.Client.Services.Interfaces;
 

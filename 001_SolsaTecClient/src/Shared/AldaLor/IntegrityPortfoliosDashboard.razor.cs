@@ -1,8 +1,6 @@
 using BIPermissions.Models;
 using SolsaTec.Client.Services;
 using SolsaTec.Client.Services.Interfaces;
-using SolsaTec.Client.Shared.RetirementAlly;
-using SolsaTec.Data.Services.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

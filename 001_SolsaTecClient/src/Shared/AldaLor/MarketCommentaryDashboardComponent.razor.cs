@@ -1,7 +1,6 @@
 namespace SolsaTec.Client.Shared.AldaLor
 {
     using SolsaTec.Client.Services.Interfaces;
-    using SolsaTec.Client.Shared.Reusable;
     using SolsaTec.Shared;
     using SolsaTec.Shared.Components;
     using Microsoft.AspNetCore.Authorization;

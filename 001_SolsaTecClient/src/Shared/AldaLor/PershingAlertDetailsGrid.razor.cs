@@ -1,6 +1,7 @@
 namespace SolsaTec.Client.Shared.AldaLor
 {
     using BrokersFinancialApiGateway.DTO;
+    using SolsaTec.Client.Shared.AldaLor.Pages;
     using SolsaTec.Shared;
     using SolsaTec.Shared.Services;
     using Microsoft.AspNetCore.Components;

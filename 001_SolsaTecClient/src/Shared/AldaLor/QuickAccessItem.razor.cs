@@ -1,4 +1,5 @@
 using SolsaTec.Client.Services;
+using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;
 using Blazored.LocalStorage;
 using Microsoft.AspNetCore.Authorization;

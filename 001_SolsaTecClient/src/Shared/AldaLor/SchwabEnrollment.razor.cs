@@ -7,7 +7,7 @@
  * pending wait.
  */
 using BIUsers.Authorization.Core.Jobs.JobsInfo;
-using AldaLorApiGateway.DTO;
+using BrokersFinancialApiGateway.DTO;
 using SolsaTec.Client.Extensions;
 using SolsaTec.Client.Services.Interfaces;
 using SolsaTec.Shared;

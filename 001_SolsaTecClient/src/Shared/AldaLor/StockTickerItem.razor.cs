@@ -15,7 +15,7 @@ namespace SolsaTec.Client.Shared.AldaLor
     using SolsaTec.Shared.Services;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Components;
-    using AldaLorApiGateway.DTO;
+    using BrokersFinancialApiGateway.DTO;
 
     [Authorize]
     public partial class StockTickerItem : ComponentBase, IDisposable
@@ -118,7 +118,7 @@ namespace SolsaTec.Client.Shared.AldaLor
 
         public async Task RetrievePricing()
         {
-            this.Quotes = await this.Fmp.RetrieveQuoteFull(this.Symbol);
+            this.Quotes = await this.Fmp.RetrieveQuoteFull(new[] { this.Symbol });
 
             // An empty result keeps the title, price and changes from the last good fetch.
             if (this.Quotes.Count > 0)

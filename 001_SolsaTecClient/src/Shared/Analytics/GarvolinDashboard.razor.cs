@@ -1,14 +1,11 @@
 using System.Threading.Tasks;
 using SolsaTec.Client.Components.Dashboard;
 using SolsaTec.Client.Services;
-using SolsaTec.Client.Shared.Analytics.Base;
 using SolsaTec.Client.Shared.AldaLor;
 using SolsaTec.Client.Shared.Layout;
-using SolsaTec.Client.Shared.TickerExamples;
 using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Enums;
-using SolsaTec.Shared.Ticker;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

@@ -117,7 +117,7 @@ namespace SolsaTec.Client.Shared.Analytics
         private async Task UpdateToken()
         {
             var report = await PowerBiCatalogService.GetReport(Report.Report.ReportId);
-            if (report is not null) _Report.Token = report.Token;
+            if (report is not null) { _Report.Token = report.Token; _Report.TokenExpiration = report.TokenExpiration; }
 
             await JSRuntime.InvokeVoidAsync("PowerBIFunctions.updateToken", _ReportContainer, _Report.Token);
         }

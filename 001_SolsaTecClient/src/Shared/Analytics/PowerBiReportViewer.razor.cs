@@ -45,6 +45,36 @@ public partial class PowerBiReportViewer
         await JSRuntime.InvokeVoidAsync("PowerBIFunctions.preload");
     }
 
+    int _shownReportId;
+
+    // The container exists only after a render: load the report of ReportId into it then, and again when ReportId changes.
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (_shownReportId == ReportId)
+        {
+            return;
+        }
+        _shownReportId = ReportId;
+        _reportIsRendered = false;
+        try
+        {
+            _report = await PowerBiCatalogService.GetReport(ReportId);
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex, "Report {reportId} could not be loaded", ReportId);
+            _errorMessage = "This report could not be loaded.";
+            StateHasChanged();
+            return;
+        }
+        _errorMessage = null;
+        await JSRuntime.InvokeVoidAsync("PowerBIFunctions.reset", _reportContainer);
+        await JSRuntime.InvokeVoidAsync("PowerBIFunctions.showReport",
+            _reportContainer, _report.Report.ReportGUID, _report.Token, GetLayout().ToString("g"), ShowNavigation);
+        _currentLayout = GetLayout();
+        _ = SetTokenExpirationListenerAsync();
+    }
+
     void UpdateIsMobile(bool isMobile)
     {
         _isMobile = isMobile;
@@ -82,6 +112,7 @@ public partial class PowerBiReportViewer
         if (report != null)
         {
             _report.Token = report.Token;
+            _report.TokenExpiration = report.TokenExpiration;
         }
         await JSRuntime.InvokeVoidAsync("PowerBIFunctions.updateToken", _reportContainer, _report.Token);
     }

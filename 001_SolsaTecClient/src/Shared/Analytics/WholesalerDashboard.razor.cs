@@ -27,7 +27,6 @@ using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Telerik.DataSource;
 using Telerik.DataSource.Extensions;
-using SolsaTec.Client.Shared.Input.DateRangeInput;
 using SolsaTec.Shared.Encrypt;
 using SolsaTec.Client.Components.Dashboard;
 using SolsaTec.Client.Shared.Cards;

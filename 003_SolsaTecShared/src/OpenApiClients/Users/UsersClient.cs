@@ -19,6 +19,8 @@
 namespace SolsaTec.Shared.OpenApiClients.Users
 {
     using System = global::System;
+    using BIPermissions.Models;
+    using SolsaTec.Shared.Models;
 
     /// <summary>
     /// Determines how exclusions will be handled in role operations

@@ -13,7 +13,6 @@ using Microsoft.AspNetCore.Components.Web;
 using System;
 using System.Threading.Tasks;
 using static System.Net.WebRequestMethods;
-using User = SolsaTec.Client.Shared.User.User;
 using SolsaTec.Shared.Services;
 
 namespace SolsaTec.Client.Shared.AldaLor.Pages

@@ -1,6 +1,6 @@
 using SolsaTec.Data;
 using SolsaTec.Shared;
-using SolsaTec.Shared.ClientConfigurationViewModel;
+using static SolsaTec.Shared.ClientConfigurationViewModel;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -96,9 +96,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             }
         }
 
-        private async void OnChipChanged(MudChip chip)
+        private async void OnChipChanged(object chip)
         {
-            var newSelectedValue = (ConfigOptions)chip.Value;
+            var newSelectedValue = (ConfigOptions)chip;
             if (SelectedValue == newSelectedValue)
             {
                 return;
@@ -113,9 +113,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             await Save();
         }
 
-        private void LinkTextChipChanged(MudChip chip)
+        private void LinkTextChipChanged(object chip)
         {
-            _notificationEmail = (string)chip.Value;
+            _notificationEmail = (string)chip;
         }
 
         private bool IsSelectedValue(ConfigOptions option)

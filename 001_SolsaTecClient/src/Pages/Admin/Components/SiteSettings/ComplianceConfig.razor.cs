@@ -30,9 +30,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             SelectedValue = InitialValue;
         }
 
-        private async Task OnChipChanged(MudChip chip)
+        private async Task OnChipChanged(object chip)
         {
-            var newSelectedValue = (ComplianceConfigOptions)chip.Value;
+            var newSelectedValue = (ComplianceConfigOptions)chip;
             if (SelectedValue == newSelectedValue)
             {
                 return;

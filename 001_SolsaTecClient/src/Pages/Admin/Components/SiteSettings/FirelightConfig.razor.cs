@@ -45,9 +45,9 @@ public class FirelightConfig : ComponentBase
 	    AddItem(builder, 0, 3, "align-self-center pa-0 pl-4", title => title.AddContent(0, "Firelight Integration"));
 	    AddItem(builder, 1, 9, "align-self-center pa-0", options =>
 	    {
-		    options.OpenComponent<MudChipSet>(0);
-		    options.AddAttribute(1, "Mandatory", true);
-		    options.AddAttribute(2, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, OnChipChanged));
+		    options.OpenComponent<MudChipSet<object>>(0);
+		    options.AddAttribute(1, "SelectionMode", SelectionMode.SingleSelection);
+		    options.AddAttribute(2, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, OnChipChanged));
 		    options.AddAttribute(3, "Class", "mb-3");
 		    options.AddAttribute(4, "ChildContent", (RenderFragment)(chips =>
 		    {
@@ -74,10 +74,10 @@ public class FirelightConfig : ComponentBase
 		    {
 			    AddTextField(fields, 0, "firelight-role-based-prefix", "Prefix", null, _firelightPrefix, value => _firelightPrefix = value);
 			    AddTextField(fields, 1, "firelight-role-branding-id", "Branding ID", "pt-3", _firelightBrandingId, value => _firelightBrandingId = value);
-			    fields.OpenComponent<MudChipSet>(2);
+			    fields.OpenComponent<MudChipSet<object>>(2);
 			    fields.AddAttribute(3, "id", "firelight-link-text");
-			    fields.AddAttribute(4, "Mandatory", true);
-			    fields.AddAttribute(5, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, LinkTextChipChanged));
+			    fields.AddAttribute(4, "SelectionMode", SelectionMode.SingleSelection);
+			    fields.AddAttribute(5, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, LinkTextChipChanged));
 			    fields.AddAttribute(6, "ChildContent", (RenderFragment)(chips =>
 			    {
 				    chips.AddMarkupContent(0, "<label class=\"align-self-center\">Link Text: </label>");
@@ -122,7 +122,7 @@ public class FirelightConfig : ComponentBase
     private static void AddChip(RenderTreeBuilder builder, int sequence, string id, object value, bool? isDefault, string label)
     {
 	    builder.OpenRegion(sequence);
-	    builder.OpenComponent<MudChip>(0);
+	    builder.OpenComponent<MudChip<object>>(0);
 	    builder.AddAttribute(1, "id", id);
 	    builder.AddAttribute(2, "Value", value);
 	    builder.AddAttribute(3, "SelectedColor", Color.Primary);
@@ -219,16 +219,16 @@ public class FirelightConfig : ComponentBase
 	    }
 	    
     }
-    private void OnChipChanged(MudChip chip)
+    private void OnChipChanged(object chip)
     {
-	    var option = (FirelightConfigOptions)chip.Value;
+	    var option = (FirelightConfigOptions)chip;
 	    if (SelectedValue == option) return;
 	    SelectedValue = option;
     }
 
-    private void LinkTextChipChanged(MudChip chip)
+    private void LinkTextChipChanged(object chip)
     {
-	    _firelightLinkText = (string)chip.Value;
+	    _firelightLinkText = (string)chip;
     }
 
     private bool IsSelectedValue(FirelightConfigOptions option)

@@ -50,9 +50,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             builder.AddAttribute(6, "Class", "align-self-center pa-0 pt-6");
             builder.AddAttribute(7, "ChildContent", (RenderFragment)(itemBuilder =>
             {
-                itemBuilder.OpenComponent<MudChipSet>(0);
-                itemBuilder.AddAttribute(1, "Mandatory", true);
-                itemBuilder.AddAttribute(2, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, OnChipChanged));
+                itemBuilder.OpenComponent<MudChipSet<object>>(0);
+                itemBuilder.AddAttribute(1, "SelectionMode", SelectionMode.SingleSelection);
+                itemBuilder.AddAttribute(2, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, OnChipChanged));
                 itemBuilder.AddAttribute(3, "Class", "mb-3");
                 itemBuilder.AddAttribute(4, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
@@ -109,7 +109,7 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
         private void RenderChip(RenderTreeBuilder builder, int sequence, string id, IgoConfigOptions option, string text)
         {
             builder.OpenRegion(sequence);
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<object>>(0);
             builder.AddAttribute(1, "id", id);
             builder.AddAttribute(2, "Value", (object)option);
             builder.AddAttribute(3, "SelectedColor", Color.Primary);
@@ -193,9 +193,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             }
         }
 
-        private void OnChipChanged(MudChip chip)
+        private void OnChipChanged(object chip)
         {
-            _selectedOption = (IgoConfigOptions)chip.Value;
+            _selectedOption = (IgoConfigOptions)chip;
         }
 
         private enum IgoConfigOptions

@@ -44,9 +44,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             builder.AddAttribute(6, "Class", "align-self-center pa-0");
             builder.AddAttribute(7, "ChildContent", (RenderFragment)(itemBuilder =>
             {
-                itemBuilder.OpenComponent<MudChipSet>(0);
-                itemBuilder.AddAttribute(1, "Mandatory", true);
-                itemBuilder.AddAttribute(2, "SelectedChipChanged", EventCallback.Factory.Create<MudChip>(this, OnChipChanged));
+                itemBuilder.OpenComponent<MudChipSet<object>>(0);
+                itemBuilder.AddAttribute(1, "SelectionMode", SelectionMode.SingleSelection);
+                itemBuilder.AddAttribute(2, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, OnChipChanged));
                 itemBuilder.AddAttribute(3, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     RenderChip(chipBuilder, 0, MarketingConfigOptions.Off, "Off");
@@ -61,7 +61,7 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
         private void RenderChip(RenderTreeBuilder builder, int sequence, MarketingConfigOptions option, string text)
         {
             builder.OpenRegion(sequence);
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<object>>(0);
             builder.AddAttribute(1, "Value", (object)option);
             builder.AddAttribute(2, "SelectedColor", Color.Primary);
             builder.AddAttribute(3, "Variant", Variant.Text);
@@ -77,9 +77,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings
             SelectedValue = InitialValue;
         }
 
-        private async Task OnChipChanged(MudChip chip)
+        private async Task OnChipChanged(object chip)
         {
-            var newSelectedValue = (MarketingConfigOptions)chip.Value;
+            var newSelectedValue = (MarketingConfigOptions)chip;
 
             if (SelectedValue != newSelectedValue)
             {

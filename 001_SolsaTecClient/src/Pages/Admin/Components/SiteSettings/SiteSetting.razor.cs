@@ -1,4 +1,4 @@
-using SolsaTec.Shared.ClientConfigurationViewModel;
+using static SolsaTec.Shared.ClientConfigurationViewModel;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

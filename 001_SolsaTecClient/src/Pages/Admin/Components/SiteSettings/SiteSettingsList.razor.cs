@@ -7,7 +7,7 @@
  * come back through a callback that swaps the changed entry into that same list.
  */
 using SolsaTec.Data;
-using SolsaTec.Shared.ClientConfigurationViewModel;
+using static SolsaTec.Shared.ClientConfigurationViewModel;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -1,6 +1,6 @@
 using SolsaTec.Data;
 using SolsaTec.Shared;
-using SolsaTec.Shared.ClientConfigurationViewModel;
+using static SolsaTec.Shared.ClientConfigurationViewModel;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -40,9 +40,9 @@ public partial class TrainingConfig
     /// Update the selected chip
     /// </summary>
     /// <param name="chip">Selected chip</param>
-    private async Task OnChipChanged(MudChip chip)
+    private async Task OnChipChanged(object chip)
     {
-        TrainingConfigOptions newSelectedValue = (TrainingConfigOptions)chip.Value;
+        TrainingConfigOptions newSelectedValue = (TrainingConfigOptions)chip;
         if (SelectedValue != newSelectedValue)
         {
             var response = await Http.PutAsJsonAsync("ClientConfiguration/TrainingMaterials", new TrainingMaterialsClientConfigurationViewModel

@@ -1,0 +1,37 @@
+/*
+ * GARVOLIN users of the tenant. Base address: {origin}/garvolin-api + ClientConfiguration:UserManagementEndpoint
+ * + /Tenants/{WholesalerId}/ (trailing slash, so the paths below are relative to it).
+ *   GET  Users/{userId}/SSOUsernames   -> ExternalUsernameDTO[] (SSO type, username, rep codes)
+ *   POST Users                         body UserManagementUserDTO -> the created user
+ *   PUT  Users/{userId}                body UserManagementUserDTO
+ *   POST Users/{userId}/ResetMfa
+ */
+using BrokersFinancialApiGateway.DTO;
+using System.Net.Http.Json;
+
+namespace SolsaTec.Client.Services;
+
+public class GARVOLINUserService : IBIFSUserService
+{
+    private readonly HttpClient _httpClient;
+
+    public GARVOLINUserService(HttpClient httpClient)
+    {
+        _httpClient = httpClient;
+    }
+
+    public async Task<List<ExternalUsernameDTO>> GetSSOUsernamesAsync(string userId) =>
+        await _httpClient.GetFromJsonAsync<List<ExternalUsernameDTO>>($"Users/{userId}/SSOUsernames") ?? new List<ExternalUsernameDTO>();
+
+    public async Task<UserManagementUserDTO> CreateNewUserAsync(UserManagementUserDTO user)
+    {
+        var response = await _httpClient.PostAsJsonAsync("Users", user);
+        return response.IsSuccessStatusCode ? await response.Content.ReadFromJsonAsync<UserManagementUserDTO>() : null;
+    }
+
+    public async Task<bool> UpdateUserAsync(UserManagementUserDTO user) =>
+        (await _httpClient.PutAsJsonAsync($"Users/{user.UserId}", user)).IsSuccessStatusCode;
+
+    public async Task<bool> ResetUserMfaAsync(string userId) =>
+        (await _httpClient.PostAsync($"Users/{userId}/ResetMfa", null)).IsSuccessStatusCode;
+}

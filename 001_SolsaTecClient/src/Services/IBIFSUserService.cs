@@ -1,0 +1,11 @@
+using BrokersFinancialApiGateway.DTO;
+
+namespace SolsaTec.Client.Services;
+
+public interface IBIFSUserService
+{
+    Task<List<ExternalUsernameDTO>> GetSSOUsernamesAsync(string userId);
+    Task<UserManagementUserDTO> CreateNewUserAsync(UserManagementUserDTO user);
+    Task<bool> UpdateUserAsync(UserManagementUserDTO user);
+    Task<bool> ResetUserMfaAsync(string userId);
+}

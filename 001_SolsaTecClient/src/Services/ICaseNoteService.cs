@@ -1,0 +1,6 @@
+namespace SolsaTec.Client.Services;
+
+public interface ICaseNoteService
+{
+    Task<bool> AddNoteAsync(Guid caseId, string note);
+}

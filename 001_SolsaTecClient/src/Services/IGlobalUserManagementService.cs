@@ -1,0 +1,8 @@
+using SolsaTec.Services;
+
+namespace SolsaTec.Client.Services;
+
+public interface IGlobalUserManagementService
+{
+    Task<GridDataResult> FetchGridData();
+}

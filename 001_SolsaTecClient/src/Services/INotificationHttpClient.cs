@@ -1,0 +1,6 @@
+namespace SolsaTec.Client.Services;
+
+public interface INotificationHttpClient
+{
+    Task DisableNotifications(Guid userId);
+}

@@ -1,0 +1,6 @@
+namespace SolsaTec.Client.Services;
+
+public interface IRolesService
+{
+    Task<bool> IsUserInIasAdvisorRoleAsync(string userId);
+}

@@ -1,0 +1,6 @@
+namespace SolsaTec.Client.Services;
+
+public interface IUserService
+{
+    Task<bool> RemoveUserAsync(Guid userId);
+}

@@ -1,0 +1,7 @@
+namespace SolsaTec.Client.Services.Interfaces
+{
+    public interface IBrowserWindowService
+    {
+        Task<BrowserWindowDimensions> GetBrowserWindowDimensionsAsync();
+    }
+}

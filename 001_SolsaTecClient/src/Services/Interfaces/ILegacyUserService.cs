@@ -1,0 +1,8 @@
+using BICRMService.DTO;
+
+namespace SolsaTec.Client.Services.Interfaces;
+
+public interface ILegacyUserService
+{
+    Task<CRMContactOdataValueDTO> GetUserInfoAsync(string username);
+}

@@ -1,0 +1,9 @@
+using BIApiGateway.DTO;
+
+namespace SolsaTec.Client.Services.Interfaces;
+
+public interface IMarketingService
+{
+    Task<IEnumerable<MarketingMaterialDTO>> GetMarketingMaterials();
+    Task<HttpResponseMessage> GetMarketingMaterial(string blobName);
+}

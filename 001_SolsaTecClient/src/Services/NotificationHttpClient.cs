@@ -1,0 +1,21 @@
+/*
+ * Notification settings of a user. Base address: {origin}/notifications/.
+ *   PUT users/{userId}/disable   turns every notification of the user off (user removed from its last tenant)
+ */
+namespace SolsaTec.Client.Services;
+
+public class NotificationHttpClient : INotificationHttpClient
+{
+    private readonly HttpClient _httpClient;
+
+    public NotificationHttpClient(HttpClient httpClient)
+    {
+        _httpClient = httpClient;
+    }
+
+    public async Task DisableNotifications(Guid userId)
+    {
+        var response = await _httpClient.PutAsync($"users/{userId}/disable", null);
+        response.EnsureSuccessStatusCode();
+    }
+}

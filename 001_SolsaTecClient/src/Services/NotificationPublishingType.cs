@@ -1,0 +1,18 @@
+namespace SolsaTec.Client.Services;
+
+public enum NotificationPublishingType
+{
+    ProductAndRateAnnouncement,
+    MarketingMaterial,
+    ComplianceMaterial,
+    ImportantUpdateMaterial,
+    NewFeature
+}
+
+public enum BusinessBuilderMaterialType
+{
+    ProductAndRateAnnouncement,
+    Compliance,
+    Marketing,
+    ImportantUpdate
+}

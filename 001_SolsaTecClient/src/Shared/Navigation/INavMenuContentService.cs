@@ -1,0 +1,9 @@
+namespace SolsaTec.Client.Shared.Navigation
+{
+    public interface INavMenuContentService
+    {
+        string GetIconClassNames();
+
+        string GetUserManagementIconName();
+    }
+}

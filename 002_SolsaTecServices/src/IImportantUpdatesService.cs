@@ -1,0 +1,8 @@
+using SolsaTec.Shared;
+
+namespace SolsaTec.Services;
+
+public interface IImportantUpdatesService
+{
+    Task<IEnumerable<CardDocument>> GetImportantUpdates();
+}

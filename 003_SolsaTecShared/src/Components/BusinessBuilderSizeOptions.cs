@@ -1,0 +1,9 @@
+namespace SolsaTec.Shared.Components
+{
+    public enum BusinessBuilderSizeOptions
+    {
+        Small,
+        Medium,
+        Large
+    }
+}

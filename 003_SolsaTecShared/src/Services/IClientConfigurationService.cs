@@ -1,0 +1,9 @@
+namespace SolsaTec.Shared.Services
+{
+    public interface IClientConfigurationService
+    {
+        ClientConfigurationViewModel ClientConfiguration { get; }
+
+        Task LoadConfig();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolsaTec.Shared.Services
+{
+    public interface IHttpFeatureFlagService
+    {
+        Task<bool> IsEnabledAsync(string featureFlag);
+    }
+}
