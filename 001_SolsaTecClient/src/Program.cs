@@ -23,7 +23,6 @@ using SolsaTec.Shared.Services;
 using SolsaTec.Services;
 using Blazored.LocalStorage;
 using Blazored.Toast;
-using Blazored.Toast.Services;
 using BlazorApplicationInsights;
 using FluentValidation;
 using MudBlazor.Services;

@@ -3,6 +3,11 @@ namespace SolsaTec.Shared
     public enum ContractType
     {
         Agent,
-        Agency
+        Agency,
+        Wholesaler,
+        Appointment,
+        NewAppointment,
+        CarrierAgent,
+        SubagentAgent
     }
 }

@@ -15,9 +15,12 @@ app.MapBff();
 app.MapClientApi();
 app.MapPermissions();
 app.MapPowerBiCatalog();
+app.MapContent();
+app.MapNotifications();
 app.MapBbApi();
 app.MapGarvolin();
 app.MapSsoLanding();
+app.MapPolicies();
 
 // A call to a back end that nothing here answers is a 404, not the client's page.
 app.MapFallback("/{api:regex(^(api|[a-z]+-api)$)}/{**rest}", () => Results.NotFound());

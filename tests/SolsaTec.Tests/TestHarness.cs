@@ -71,7 +71,7 @@ internal static class ProgramRegistrations
                      ("SolsaTec.Client.Shared.Navigation.INavMenuContentService", "SolsaTec.Client.Shared.Navigation.NavMenuContentService", ServiceLifetime.Scoped),
                      ("SolsaTec.Client.Shared.Grids.GridHelper", null, ServiceLifetime.Transient),
                      ("SolsaTec.Client.Interop.BrowserStreamingHandler", null, ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Extensions.ContentHelper", null, ServiceLifetime.Transient),
+                     ("SolsaTec.Client.Services.ContentHelper", null, ServiceLifetime.Transient),
                  })
             services.Add(new ServiceDescriptor(main.GetType(service, true), main.GetType(implementation ?? service, true), lifetime));
         services.AddTransient<SolsaTec.Shared.IGuidProvider, SolsaTec.Shared.GuidProvider>();

@@ -8,7 +8,7 @@ namespace SolsaTec.Client.Authorization
     {
         Task<bool> CurrentUserHasPermissionAsync(PermissionType permission);
 
-        Task<bool> CurrentUserHasAnyPermissionsAsync(PermissionType[] permissions);
+        Task<bool> CurrentUserHasAnyPermissionsAsync(params PermissionType[] permissions);
 
         Task<bool> CurrentUserHasContactIdAsync();
     }
@@ -29,7 +29,7 @@ namespace SolsaTec.Client.Authorization
 
         public Task<bool> CurrentUserHasPermissionAsync(PermissionType permission) => _authorizationService.HasPermissionAsync(permission);
 
-        public Task<bool> CurrentUserHasAnyPermissionsAsync(PermissionType[] permissions) => _authorizationService.HasAnyPermissionAsync(permissions);
+        public Task<bool> CurrentUserHasAnyPermissionsAsync(params PermissionType[] permissions) => _authorizationService.HasAnyPermissionAsync(permissions);
 
         public async Task<bool> CurrentUserHasContactIdAsync() => (await _userProvider.GetCurrentUser()).ContactId != Guid.Empty;
     }

@@ -21,8 +21,9 @@ public class ImportantUpdates : ComponentBase
             return;
         }
         
+        // The setting ImportantUpdatesUrl points the list elsewhere (e.g. at this site's server).
         var response = await Http.GetFromJsonAsync<List<CardDocument>>(
-            "https://storage.example/public/updates/portal/updates.json");
+            Configuration["ImportantUpdatesUrl"] ?? "https://storage.example/public/updates/portal/updates.json");
             
         _documents = response;
     }
@@ -88,6 +89,7 @@ public class ImportantUpdates : ComponentBase
     
     [Inject] private NavigationManager NavigationManager { get; set; }
     [Inject] private HttpClient Http { get; set; }
+    [Inject] private Microsoft.Extensions.Configuration.IConfiguration Configuration { get; set; }
     [Inject] private IClientConfigurationService ClientConfigurationService { get; set; }
     
     private readonly MarkupString _message = new MarkupString("Visit the <a class='text-decoration-underline' href='/documents'>Documents</a> page for all previous communications");

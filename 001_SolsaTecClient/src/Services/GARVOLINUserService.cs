@@ -1,10 +1,12 @@
 /*
  * GARVOLIN users of the tenant. Base address: {origin}/garvolin-api + ClientConfiguration:UserManagementEndpoint
  * + /Tenants/{WholesalerId}/ (trailing slash, so the paths below are relative to it).
- *   GET  Users/{userId}/SSOUsernames   -> ExternalUsernameDTO[] (SSO type, username, rep codes)
- *   POST Users                         body UserManagementUserDTO -> the created user
- *   PUT  Users/{userId}                body UserManagementUserDTO
- *   POST Users/{userId}/ResetMfa
+ *   GET    Users                        -> UserManagementUserDTO[]
+ *   GET    Users/{userId}/SSOUsernames  -> ExternalUsernameDTO[] (SSO type, username, rep codes)
+ *   POST   Users                        body UserManagementUserDTO -> the created user
+ *   PUT    Users/{userId}               body UserManagementUserDTO
+ *   POST   Users/{userId}/ResetMfa
+ *   DELETE Users/{userId}
  */
 using BrokersFinancialApiGateway.DTO;
 using System.Net.Http.Json;
@@ -20,6 +22,9 @@ public class GARVOLINUserService : IBIFSUserService
         _httpClient = httpClient;
     }
 
+    public async Task<List<UserManagementUserDTO>> GetUsersAsync() =>
+        await _httpClient.GetFromJsonAsync<List<UserManagementUserDTO>>("Users") ?? new List<UserManagementUserDTO>();
+
     public async Task<List<ExternalUsernameDTO>> GetSSOUsernamesAsync(string userId) =>
         await _httpClient.GetFromJsonAsync<List<ExternalUsernameDTO>>($"Users/{userId}/SSOUsernames") ?? new List<ExternalUsernameDTO>();
 
@@ -34,4 +39,7 @@ public class GARVOLINUserService : IBIFSUserService
 
     public async Task<bool> ResetUserMfaAsync(string userId) =>
         (await _httpClient.PostAsync($"Users/{userId}/ResetMfa", null)).IsSuccessStatusCode;
+
+    public async Task<bool> RemoveUserAsync(string userId) =>
+        (await _httpClient.DeleteAsync($"Users/{userId}")).IsSuccessStatusCode;
 }

@@ -4,8 +4,8 @@
  *   GET {base}/{type}sso[?request=..&id=..&productCode=..]   -> SsoResponseDTO {endpointUrl, inputParameters, encodedRawAssertion}
  *       type: schwab, pershing, gentech, docupace, redoak, questce, blackdiamond, wove
  *   GET {base}/schwabsso?alertId=..&subAccount=..            -> SsoResponseDTO
- * JS: garvolinSso.submitForm(element, endpointUrl, inputParameters, encodedRawAssertion[, target]) fills the form with the
- * parameters and SAMLResponse and posts it to endpointUrl in a new tab, or in the window named target.
+ * JS (wwwroot/js/app.js): garvolinSso.submitForm(element, endpointUrl, inputParameters, encodedRawAssertion[, target]) posts the
+ * parameters and SAMLResponse as a form to endpointUrl, in a new tab or in the window named target.
  * The 002 copy (SolsaTec.Services.GarvolinSsoService) has only the two token getters; this one adds the form posts.
  */
 using BrokersFinancialApiGateway.DTO;

@@ -9,8 +9,13 @@ namespace SolsaTec.Shared.Enums
         SubShopPrincipal,
         [Display(Name="Office Admin")]
         OfficeAdmin,
-        Agent,
+        [Display(Name="Agent")]
+        AGENT,
         [Display(Name="Agent Associate")]
-        AgentAssociate
+        AgentAssociate,
+        [Display(Name="Super Administrator")]
+        BB_SUPERADMIN,
+        [Display(Name="Wholesale Admin")]
+        WHOLESALEADMIN
     }
 }

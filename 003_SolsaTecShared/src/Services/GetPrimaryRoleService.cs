@@ -6,7 +6,7 @@ namespace SolsaTec.Shared.Services
 {
     public interface IGetPrimaryRoleService
     {
-        string GetPrimaryRole(string wholesalerId, List<string> roleIds);
+        string GetPrimaryRole(string wholesalerId, IEnumerable<string> roleIds);
     }
 
     /// <summary>
@@ -15,7 +15,7 @@ namespace SolsaTec.Shared.Services
     /// </summary>
     public class GetPrimaryRoleService : IGetPrimaryRoleService
     {
-        public string GetPrimaryRole(string wholesalerId, List<string> roleIds)
+        public string GetPrimaryRole(string wholesalerId, IEnumerable<string> roleIds)
         {
             var names = roleIds.Select(id => id.StartsWith(wholesalerId, StringComparison.OrdinalIgnoreCase) ? id[wholesalerId.Length..].TrimStart('-', '_', ':') : id)
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);

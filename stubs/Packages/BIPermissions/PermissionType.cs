@@ -95,6 +95,9 @@ namespace BIPermissions.Models
         MedicalPolicyReportCreate,
         MedicalPolicyReportUpdate,
         MedicalPolicyUpdate,
+        NotificationsPublish_Features,
+        NotificationsPublish_Materials,
+        NotificationsPublish_View,
         POLICY_SUMMARY,
         PermissionsRead,
         REPORT_INFORCE_BUSINESS_REGIONAL_DIRECTOR,
@@ -168,6 +171,17 @@ namespace BIPermissions.Models
         WholesalerSiteLogos_Admin_View,
         WholesalerSitesModify,
         WholesalerSites_Admin_View,
+    }
+
+    // The permissions of a feature grouped by feature (PublishNotifications names them Permissions.NotificationsPublish.View).
+    public static class Permissions
+    {
+        public static class NotificationsPublish
+        {
+            public const PermissionType View = PermissionType.NotificationsPublish_View;
+            public const PermissionType Materials = PermissionType.NotificationsPublish_Materials;
+            public const PermissionType Features = PermissionType.NotificationsPublish_Features;
+        }
     }
 }
 

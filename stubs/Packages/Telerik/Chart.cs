@@ -45,9 +45,7 @@ namespace Telerik.Blazor.Components
 
         static void RenderSeries(RenderTreeBuilder b, ChartSeries s)
         {
-            var points = (s.Data ?? Enumerable.Empty<object>()).Select((item, i) => (
-                Category: s.CategoryField == null ? (i + 1).ToString(CultureInfo.CurrentCulture) : MemberAccess.Get(item, s.CategoryField)?.ToString(),
-                Value: Convert.ToDouble(s.Field == null ? item : MemberAccess.Get(item, s.Field) ?? 0, CultureInfo.InvariantCulture))).ToList();
+            var points = s.Points;
             var color = s.Color ?? "#0d6efd";
             if (s.Type == ChartSeriesType.Line)
             {
@@ -124,16 +122,17 @@ namespace Telerik.Blazor.Components
         [Parameter] public RenderFragment ChildContent { get; set; }
 
         internal ChartSeriesLabels Labels;
-        object _drawn;
-        int _drawnCount = -1;
+        internal List<(string Category, double Value)> Points = new();
 
-        /// <summary>Redraws the chart when the series is new or its data changed.</summary>
+        /// <summary>Redraws the chart when the series is new or its points changed.</summary>
         protected override void OnParametersSet()
         {
+            var points = (Data ?? Enumerable.Empty<object>()).Select((item, i) => (
+                Category: CategoryField == null ? (i + 1).ToString(CultureInfo.CurrentCulture) : MemberAccess.Get(item, CategoryField)?.ToString(),
+                Value: Convert.ToDouble(Field == null ? item : MemberAccess.Get(item, Field) ?? 0, CultureInfo.InvariantCulture))).ToList();
+            if (Chart.Series.Contains(this) && points.SequenceEqual(Points)) return;
             if (!Chart.Series.Contains(this)) Chart.Series.Add(this);
-            var count = Data?.Count() ?? 0;
-            if (ReferenceEquals(_drawn, Data) && count == _drawnCount) return;
-            (_drawn, _drawnCount) = (Data, count);
+            Points = points;
             Chart.Changed();
         }
 

@@ -21,6 +21,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using SolsaTec.Client.Shared.Validation;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http;
@@ -289,24 +290,7 @@ namespace SolsaTec.Client.Pages.Commissions
 
         /* DATE FILTERING */
 
-        public class CompareDateAttribute : ValidationAttribute
-        {
-            public string compareToDateTimeProperty;
-            public CompareDateAttribute(string compareToPropertyName)
-            {
-                compareToDateTimeProperty = compareToPropertyName;
-            }
-            protected override ValidationResult IsValid(object value, ValidationContext validationContext)
-            {
-                object instance = validationContext.ObjectInstance;
-                PropertyInfo comparedToPropertyInfo = instance.GetType().GetProperty(compareToDateTimeProperty);
-                DateTime? comparedDateTimeValue = (DateTime?)value;
-                DateTime? comparedToValue = (DateTime?)comparedToPropertyInfo?.GetValue(instance);
-                if (!(comparedDateTimeValue < comparedToValue))
-                { return new ValidationResult(ErrorMessage); }
-                return ValidationResult.Success;
-            }
-        }
+        // CompareDateAttribute: the one of Shared/Validation (a second copy of it stood here).
 
         public class DateRange
         {

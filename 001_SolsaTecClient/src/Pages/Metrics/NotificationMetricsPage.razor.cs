@@ -42,8 +42,8 @@ namespace SolsaTec.Client.Pages.Metrics
 
         private MudBlazor.DateRange _dateRange = new MudBlazor.DateRange()
         {
-            Start = new(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1)),
-            End = new(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddDays(30))
+            Start = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1),
+            End = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddDays(30)
         };
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -248,24 +248,7 @@ namespace SolsaTec.Client.Pages.Reports
             _isLoading = false;
         }
 
-        public class CompareDateAttribute : ValidationAttribute {
-            public string compareToDateTimeProperty;
-            public CompareDateAttribute(string compareToPropertyName) {
-                compareToDateTimeProperty = compareToPropertyName;
-            }
-
-            protected override ValidationResult IsValid(object value, ValidationContext validationContext) {
-                var instance = validationContext.ObjectInstance;
-                var startDate = (DateTime?) value;
-                var comparingPropertyInfo = instance.GetType().GetProperty(compareToDateTimeProperty);
-                var endDate = (DateTime?) comparingPropertyInfo?.GetValue(instance);
-
-                if (!(startDate < endDate)) {
-                    return new ValidationResult(ErrorMessage);   
-                }
-                return ValidationResult.Success;
-            }
-        }
+        // CompareDateAttribute: the one of Shared/Validation (a second copy of it stood here).
         
         async Task HandleExport()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using SolsaTec.Client.Shared.Validation;
 using System.Linq;
 using System.Threading.Tasks;
 using BIPermissions.Models;
@@ -93,10 +94,14 @@ namespace SolsaTec.Client.Pages.Reports
             builder.AddAttribute(7, "Model", dateRange);
             builder.AddAttribute(8, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
             {
+                formBuilder.OpenComponent<DataAnnotationsValidator>(90);
+                formBuilder.CloseComponent();
+                formBuilder.OpenComponent<ValidationSummary>(91);
+                formBuilder.CloseComponent();
                 formBuilder.OpenComponent<BusinessBuilderDateRangePicker>(9);
                 formBuilder.AddAttribute(10, "OnSubmitButtonClicked", EventCallback.Factory.Create(this, SubmitButtonClicked));
                 formBuilder.AddAttribute(11, "DateRange", _dateRange);
-                formBuilder.AddAttribute(12, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => _dateRange = value));
+                formBuilder.AddAttribute(12, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => { _dateRange = value; (dateRange.StartDate, dateRange.EndDate) = (value?.Start, value?.End); }));
                 formBuilder.CloseComponent();
             }));
             builder.AddComponentReferenceCapture(13, form => _editform = (EditForm)form);
@@ -252,26 +257,7 @@ namespace SolsaTec.Client.Pages.Reports
             await FileHelper.SaveFile(exportedData.ToArray(), $"PolicyInforceReport_{_dateRange.Start?.ToString("MM_dd_yyyy")}_{_dateRange.End?.ToString("MM_dd_yyyy")}.xlsx", ExportHelper.ExcelContentType);
         }
 
-        public class CompareDateAttribute : ValidationAttribute
-        {
-            public string compareToDateTimeProperty;
-            public CompareDateAttribute(string compareToPropertyName)
-            {
-                compareToDateTimeProperty = compareToPropertyName;
-            }
-            protected override ValidationResult? IsValid(object value, ValidationContext validationContext)
-            {
-                object comparedDateTimeObj = validationContext.ObjectInstance;
-                var compareToDateTimePropertyObj = comparedDateTimeObj.GetType().GetProperty(compareToDateTimeProperty);
-                DateTime? currentValue = (DateTime?)value;
-                DateTime? compareToValue = (DateTime?)compareToDateTimePropertyObj?.GetValue(comparedDateTimeObj);
-                if (!(currentValue < compareToValue))
-                {
-                    return new ValidationResult(base.ErrorMessage);
-                }
-                return ValidationResult.Success;
-            }
-        }
+        // CompareDateAttribute: the one of Shared/Validation (a second copy of it stood here).
 
         public class DateRange
         {
@@ -281,7 +267,7 @@ namespace SolsaTec.Client.Pages.Reports
             [Required()]
             public DateTime? EndDate { get; set; }
         }
-        private DateRange dateRange { get; set; } = new DateRange();
+        private DateRange dateRange { get; set; } = new DateRange { StartDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), EndDate = DateTime.Today };
 
         private async Task HandleValidSubmit()
         {

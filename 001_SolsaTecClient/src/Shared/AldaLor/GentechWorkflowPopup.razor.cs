@@ -88,9 +88,9 @@ namespace SolsaTec.Client.Shared.AldaLor
             PrepareForm();
             IsLoaded = true;
 
-            if (RequestNavigationModel != null)
+            var searchItem = RequestNavigationModel == null ? null : GuidedSupportMenuTreeItems.FirstOrDefault(i => i.ParentId == RequestNavigationModel.ParentId && i.GentechGroupId == RequestNavigationModel.GroupId && i.GentechTypeId == RequestNavigationModel.TypeId);
+            if (searchItem != null)
             {
-                var searchItem = GuidedSupportMenuTreeItems.First(i => i.ParentId == RequestNavigationModel.ParentId && i.GentechGroupId == RequestNavigationModel.GroupId && i.GentechTypeId == RequestNavigationModel.TypeId);
                 CurrentItem = searchItem;
                 CurrentParent = searchItem.ParentId.HasValue ? GuidedSupportMenuTreeItems.Single(i => i.Id == searchItem.ParentId) : null;
                 ActiveMenuItems = GuidedSupportMenuTreeItems.FindAll(i => i.ParentId == CurrentParent.Id);

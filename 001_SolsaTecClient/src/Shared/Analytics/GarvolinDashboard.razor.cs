@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using SolsaTec.Client.Components.Dashboard;
 using SolsaTec.Client.Services;
 using SolsaTec.Client.Shared.AldaLor;
+using SolsaTec.Client.Shared.AldaLor.Pages;
 using SolsaTec.Client.Shared.Layout;
 using SolsaTec.Client.Shared.User;
 using SolsaTec.Shared;

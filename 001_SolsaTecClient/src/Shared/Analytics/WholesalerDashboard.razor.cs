@@ -325,7 +325,7 @@ namespace SolsaTec.Client.Shared.Analytics
                 chart.OpenComponent<ChartSeriesItems>(4);
                 chart.AddAttribute(5, "ChildContent", (RenderFragment)(items =>
                 {
-                    items.OpenComponent<ChartSeries>(0);
+                    items.OpenComponent<Telerik.Blazor.Components.ChartSeries>(0);
                     items.AddAttribute(1, "Type", (ChartSeriesType?)ChartSeriesType.Bar);
                     items.AddAttribute(2, "Data", (IEnumerable<object>)_top5Producers);
                     items.AddAttribute(3, "Field", "PolicyCount");
@@ -507,7 +507,7 @@ namespace SolsaTec.Client.Shared.Analytics
                 chart.OpenComponent<ChartSeriesItems>(2);
                 chart.AddAttribute(3, "ChildContent", (RenderFragment)(items =>
                 {
-                    items.OpenComponent<ChartSeries>(0);
+                    items.OpenComponent<Telerik.Blazor.Components.ChartSeries>(0);
                     items.AddAttribute(1, "Type", (ChartSeriesType?)ChartSeriesType.Pie);
                     items.AddAttribute(2, "Data", data);
                     items.AddAttribute(3, "Field", "TotalPremium");

@@ -1,4 +1,5 @@
 using SolsaTec.Shared.Enums;
+using ContractingEnums = SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Models.ContractingModels;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -38,7 +38,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
     private bool _userToggledNavMenu;
     private MudTheme BusinessBuilderMudTheme = new MudTheme()
     {
-        Palette = new PaletteLight()
+        PaletteLight = new PaletteLight()
         {
             Primary = "#14375E",
             ErrorContrastText = "#000000",
@@ -56,7 +56,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
     /// Only collapses, never expands: an open menu at width 700 collapses, and at 1024 nothing
     /// changes.
     /// </summary>
-    private async void MainClick()
+    private async Task MainClick()
     {
         var dim = await BrowserWindowService.GetBrowserWindowDimensionsAsync();
         if ((!_collapseNavMenu) && (dim.Width <= 768))

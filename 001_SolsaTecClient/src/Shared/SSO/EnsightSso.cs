@@ -36,7 +36,7 @@ namespace SolsaTec.Client.Shared.SSO
                     Console.WriteLine("Unauthorized to access Ensight Quote.");
                     return false;
                 }
-                await _JSRuntime.InvokeAsync<object>("open", ensightResponse.SsoUrl, "_blank");
+                await _JSRuntime.InvokeVoidAsync("open", ensightResponse.SsoUrl, "_blank");
             }
             else
             {

@@ -15,6 +15,11 @@ namespace SolsaTec.Client.Shared.User
         public SsoAccount SsoAccounts { get; set; } = new();
         public Guid SupportedUser_ContactId { get; set; }
         public string SupportedUser_PrimaryEmail { get; set; }
+
+        /// <summary>
+        /// The contact the session works for: the supported user's when an associate is signed in, else the user's own.
+        /// </summary>
+        public Guid GetSessionContactId() => SupportedUser_ContactId != Guid.Empty ? SupportedUser_ContactId : ContactId;
     }
 
     /// <summary>

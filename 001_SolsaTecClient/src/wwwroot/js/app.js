@@ -168,4 +168,12 @@
             if (text) text.textContent = 'Layout: ' + layout;
         }
     };
+
+    // GarvolinSsoService: posts the partner's SSO input parameters and SAML assertion to endpointUrl, in a new tab or in the
+    // window named target. element is the placeholder the component renders for the form.
+    window.garvolinSso = {
+        submitForm: function (element, endpointUrl, inputParameters, encodedRawAssertion, target) {
+            postForm(endpointUrl, Object.assign({}, inputParameters, { SAMLResponse: encodedRawAssertion }), target);
+        }
+    };
 })();

@@ -22,6 +22,9 @@ namespace SolsaTec.Shared.Components.General
         public RenderFragment FlagIsOn { get; set; }
 
         [Parameter]
+        public RenderFragment FlagIsOff { get; set; }
+
+        [Parameter]
         public EventCallback<bool> OnFeatureFlagInitialized { get; set; }
 
         private bool? _flagIsOn;
@@ -41,6 +44,10 @@ namespace SolsaTec.Shared.Components.General
             else if (_flagIsOn == false && Fake404)
             {
                 builder.AddMarkupContent(1, "<p>Sorry, there's nothing at this address.</p>");
+            }
+            else if (_flagIsOn == false)
+            {
+                builder.AddContent(2, FlagIsOff);
             }
         }
     }

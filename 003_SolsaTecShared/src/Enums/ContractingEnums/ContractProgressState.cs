@@ -5,5 +5,10 @@ public enum ContractProgressState
     Received = 1,
     InitialReview,
     CarrierReview,
-    Results
+    Results,
+    Result = Results,
+    Written = Results,
+    Complete = Results,
+    PipelineStart = InitialReview,
+    EsignManual = CarrierReview
 }

@@ -12,4 +12,8 @@ public enum DerivedRequirementStatus
 
     [Description("Complete")]
     Complete,
+
+    SuccessfulUpload,
+
+    UnknownStatus,
 }

@@ -4,5 +4,7 @@ public enum FileIdType
 {
     Unknown,
     RequirementId,
-    DocumentId
+    DocumentId,
+    RequirementDocument = RequirementId,
+    Document = DocumentId
 }

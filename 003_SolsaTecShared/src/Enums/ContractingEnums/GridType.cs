@@ -4,5 +4,7 @@ public enum GridType
 {
     InProgress,
     Active,
-    RecentlyInactive
+    RecentlyInactive,
+    AllActive = Active,
+    ActiveContracts = Active
 }

@@ -5,5 +5,12 @@ public enum UserRoleLevel
     Undefined,
     Wholesaler,
     SubShop,
-    Agent
+    Agent,
+    Subshop = SubShop,
+    Advisor = Agent,
+    SuperUser,
+    Approver,
+    User,
+    Other = Undefined,
+    None = Undefined
 }

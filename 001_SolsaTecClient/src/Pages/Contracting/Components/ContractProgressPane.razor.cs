@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SolsaTec.Shared.Enums;
+using ContractingEnums = SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Models.ContractingModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -23,7 +23,7 @@ public partial class TestMenu : ComponentBase
             __builder3.AddAttribute(8, "class", "row");
             __builder3.OpenElement(9, "div");
             __builder3.AddAttribute(10, "class", "col-3");
-            __builder3.OpenComponent<global::BBIcon>(11);
+            __builder3.OpenComponent<BBIcon>(11);
             __builder3.AddAttribute(12, "class", "nav-icon");
             __builder3.AddAttribute(13, "Icon", "commissions-icon");
             __builder3.CloseComponent();

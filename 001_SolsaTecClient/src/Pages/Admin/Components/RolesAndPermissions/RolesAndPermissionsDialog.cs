@@ -327,7 +327,7 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
             // These options are applied before the first await. MaxWidth.False removes the width
             // cap, and disabling backdrop clicks means only the buttons can close the dialog.
             MudDialog.Options.MaxWidth = MaxWidth.False;
-            MudDialog.Options.DisableBackdropClick = true;
+            MudDialog.Options.BackdropClick = false;
             MudDialog.Options.Position = DialogPosition.TopCenter;
             MudDialog.CloseIcon =
                 "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 6.41L17.59 5 12 10.59 6.41 5 5 6.41 10.59 12 5 17.59 6.41 19 12 13.41 17.59 19 19 17.59 13.41 12z\"/>";

@@ -15,7 +15,7 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
         protected override void OnInitialized()
         {
             MudDialog.Options.MaxWidth = MaxWidth.False;
-            MudDialog.Options.DisableBackdropClick = false;
+            MudDialog.Options.BackdropClick = true;
             MudDialog.Options.Position = DialogPosition.Center;
             MudDialog.CloseIcon = Icons.Material.Filled.Close;
             MudDialog.SetOptions(MudDialog.Options);

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FeatureManagement;
 using MudBlazor;
 using static SolsaTec.Shared.ClientConfigurationViewModel;
+using Variant = MudBlazor.Variant;
 
 namespace SolsaTec.Client.Pages.Admin.Components.SiteSettings;
 

@@ -109,7 +109,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
             MudDialog.Options.MaxWidth = MaxWidth.ExtraSmall;
             MudDialog.Options.FullWidth = true;
             MudDialog.Options.Position = DialogPosition.Center;
-            MudDialog.Options.DisableBackdropClick = true;
+            MudDialog.Options.BackdropClick = false;
             MudDialog.Options.CloseOnEscapeKey = true;
             MudDialog.SetOptions(MudDialog.Options);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SolsaTec.Shared.Enums;
+using ContractingEnums = SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Services;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Components;
@@ -231,7 +232,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
             MudDialog.Options.MaxWidth = MaxWidth.Medium;
             MudDialog.Options.FullWidth = true;
             MudDialog.Options.Position = DialogPosition.Center;
-            MudDialog.Options.DisableBackdropClick = true;
+            MudDialog.Options.BackdropClick = false;
             MudDialog.Options.CloseOnEscapeKey = true;
             MudDialog.SetOptions(MudDialog.Options);
             base.OnInitialized();

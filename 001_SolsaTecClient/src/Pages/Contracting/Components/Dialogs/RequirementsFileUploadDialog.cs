@@ -21,6 +21,7 @@ using SolsaTec.Shared.Components.Buttons;
 using SolsaTec.Shared.Components.Inputs;
 using SolsaTec.Shared.Components.Tooltips;
 using SolsaTec.Shared.Enums;
+using ContractingEnums = SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Models.ContractingModels;
 using SolsaTec.Shared.Services;
 using FluentValidation;
@@ -254,7 +255,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
             MudDialog.Options.MaxWidth = MaxWidth.Medium;
             MudDialog.Options.FullWidth = true;
             MudDialog.Options.Position = DialogPosition.Center;
-            MudDialog.Options.DisableBackdropClick = true;
+            MudDialog.Options.BackdropClick = false;
             MudDialog.Options.CloseOnEscapeKey = true;
             MudDialog.SetOptions(MudDialog.Options);
         }
@@ -417,6 +418,9 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
 
         [Inject]
         IFileHelper FileHelper { get; set; }
+
+        [Inject]
+        IDialogService DialogService { get; set; }
 
         [Inject]
         IContractingService ContractingService { get; set; }

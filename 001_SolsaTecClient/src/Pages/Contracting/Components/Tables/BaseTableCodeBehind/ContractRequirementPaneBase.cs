@@ -7,6 +7,7 @@ using SolsaTec.Client.Services;
 using SolsaTec.Data;
 using SolsaTec.Shared;
 using SolsaTec.Shared.Enums;
+using SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Models.ContractingModels;
 using SolsaTec.Shared.Services;
 using Microsoft.AspNetCore.Components;
@@ -293,7 +294,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
             contractSummaryViewModel.AgentNumber = CurrentContract.AgentNumber;
             contractSummaryViewModel.LineOfBusiness = CurrentContract.LineOfBusiness == "Annuity" ? CaseType.Annuity : CaseType.Insurance;
             contractSummaryViewModel.ContractType =
-                CurrentContract.ContractType.Contains("Agent:") ? Shared.ContractType.Appointment : Shared.ContractType.NewAppointment;
+                CurrentContract.ContractType.Contains("Agent:") ? SolsaTec.Shared.ContractType.Appointment : SolsaTec.Shared.ContractType.NewAppointment;
 
             return contractSummaryViewModel;
         }

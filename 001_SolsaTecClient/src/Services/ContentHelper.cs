@@ -1,4 +1,4 @@
-namespace SolsaTec.Client.Extensions
+namespace SolsaTec.Client.Services
 {
     /// <summary>
     /// Reads a response body in chunks and reports how far it has got, in percent of its length.

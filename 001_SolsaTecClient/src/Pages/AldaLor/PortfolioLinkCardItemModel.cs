@@ -1,0 +1,8 @@
+namespace SolsaTec.Client.Pages.AldaLor
+{
+    public class PortfolioLinkCardItemModel
+    {
+        public string Name { get; set; }
+        public string Link { get; set; }
+    }
+}
