@@ -18,14 +18,14 @@ public static class Content
     {
         var materials = "/bb-api/Materials/Wholesalers/{wholesalerId}/{category}";
 
-        app.MapGet(materials, (Store store, string wholesalerId, string category, int? thumbnailImageHeight, int? thumbnailImageWidth) =>
+        app.MapGet(materials, (Store store, string wholesalerId, string category, string thumbnailImageHeight, string thumbnailImageWidth) =>
             !Categories.Contains(category, StringComparer.OrdinalIgnoreCase) ? Results.NotFound()
             : Results.Json(store.Array("materials").Where(m => Eq(Store.Text(m, "category"), category)).Select(m => new
             {
                 documentId = (int)m["documentId"], displayName = Store.Text(m, "displayName"), description = Store.Text(m, "description"),
                 categoryTier2 = Store.Text(m, "categoryTier2"), documentType = (int)m["documentType"],
                 externalLinkUrl = Store.Text(m, "externalLinkUrl") ?? "",
-                thumbnailUri = Thumbnail(Store.Text(m, "displayName"), category, thumbnailImageHeight, thumbnailImageWidth),
+                thumbnailUri = Thumbnail(Store.Text(m, "displayName"), category, Int(thumbnailImageHeight), Int(thumbnailImageWidth)),
             })));
 
         app.MapGet(materials + "/{id:int}/download", (Store store, string category, int id) =>
@@ -97,6 +97,9 @@ public static class Content
 
     private static string Thumbnail(string title, string label, int? height, int? width) =>
         $"/bb-api/Thumbnail?title={Uri.EscapeDataString(title ?? "")}&label={Uri.EscapeDataString(label)}&height={height ?? 300}&width={width ?? 231}";
+
+    // The client sends an empty value for "no size".
+    private static int? Int(string value) => int.TryParse(value, out var n) ? n : null;
 
     private static bool Eq(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
