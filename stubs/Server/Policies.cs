@@ -40,7 +40,7 @@ public static class Policies
             })));
         app.MapPost(docs, async (HttpContext c, IConfiguration config, Guid caseId) =>
         {
-            if (Bff.Current(c) == null || c.Request.Headers["X-CSRF"] != "1") return Results.Unauthorized();
+            if (Bff.Current(c) == null) return Results.Unauthorized();
             if (Case(store, caseId) == null) return Results.NotFound();
             if (!c.Request.HasFormContentType) return Results.BadRequest("No file was sent.");
             var form = await c.Request.ReadFormAsync();

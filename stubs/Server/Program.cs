@@ -20,7 +20,10 @@ app.MapNotifications();
 app.MapBbApi();
 app.MapGarvolin();
 app.MapSsoLanding();
+app.MapContracting();
 app.MapPolicies();
+app.MapAdmin();
+app.MapUsers();
 
 // A call to a back end that nothing here answers is a 404, not the client's page.
 app.MapFallback("/{api:regex(^(api|[a-z]+-api)$)}/{**rest}", () => Results.NotFound());

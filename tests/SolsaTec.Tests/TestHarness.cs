@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Mvc.Testing.Handlers;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Http;
 using Microsoft.FeatureManagement;
 using MudBlazor.Services;
@@ -25,6 +26,29 @@ using SolsaTec.Client.Authorization;
 using SolsaTec.Client.Shared.AldaLor;
 using SolsaTec.Client.Services.Interfaces;
 using SolsaTec.Shared.Services;
+
+using BIUsers.Authorization.Core;
+using SolsaTec.Client.Interop;
+using SolsaTec.Client.Services;
+using SolsaTec.Client.Shared.Demo;
+using SolsaTec.Client.Shared.Exports;
+using SolsaTec.Client.Shared.Grids;
+using SolsaTec.Client.Shared.Navigation;
+using SolsaTec.Client.Shared.SSO;
+using SolsaTec.Client.Shared.User;
+using SolsaTec.Server.Services;
+using SolsaTec.Shared;
+using SolsaTec.Shared.Components.General;
+using SolsaTec.Shared.Models.ContractingModels;
+using SolsaTec.Shared.OpenApiClients.IdentityServer;
+using SolsaTec.Shared.OpenApiClients.Notifications;
+using SolsaTec.Shared.OpenApiClients.Policies;
+using SolsaTec.Services;
+using BlazorApplicationInsights;
+using Telerik.Blazor.Components;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Logging;
 
 namespace SolsaTec.Tests;
 
@@ -41,53 +65,73 @@ public class StandInServer : WebApplicationFactory<global::Program>
     }
 }
 
-/// <summary>What Program.Main registers itself, line by line as it does.</summary>
+/// <summary>What Program.Main registers itself, after ConfigureServices: its own lines, copied.</summary>
 internal static class ProgramRegistrations
 {
     public static void Add(IServiceCollection services, IConfiguration configuration, IClientConfigurationService clientConfiguration)
     {
-        foreach (var (section, type) in new (string, Type)[] { ("iPipeline", typeof(SolsaTec.Client.Shared.SSO.IPipelineConfig)),
-                     ("Winflex", typeof(SolsaTec.Client.Shared.SSO.WinflexConfig)), ("DemoConfig", typeof(SolsaTec.Client.Shared.Demo.DemoConfig)),
-                     ("FirelightConfig", typeof(SolsaTec.Client.Shared.SSO.FirelightConfig)), ("DocupaceConfig", typeof(DocupaceConfig)),
-                     ("GentechConfig", typeof(GentechConfig)) })
+        foreach (var (section, type) in new (string, Type)[] { ("iPipeline", typeof(IPipelineConfig)), ("Winflex", typeof(WinflexConfig)),
+                     ("DemoConfig", typeof(DemoConfig)), ("FirelightConfig", typeof(FirelightConfig)) })
             services.AddSingleton(type, configuration.GetSection(section).Get(type) ?? Activator.CreateInstance(type));
         services.AddFeatureManagement();
-        services.AddValidatorsFromAssemblyContaining<SolsaTec.Shared.Models.ContractingModels.UploadRequiredDocumentModelValidator>();
-        var main = typeof(SolsaTec.Client.Program).Assembly;
-        foreach (var (service, implementation, lifetime) in new (string, string, ServiceLifetime)[]
-                 {
-                     ("SolsaTec.Client.Shared.SSO.IPipelineSSO", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.SSO.FirelightSso", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.SSO.WinflexSSO", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.SSO.EnsightSSO", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.Navigation.JourneyGuide", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.SSO.IDemoSSO", "SolsaTec.Client.Shared.Demo.DemoSSO", ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Services.Interfaces.IBrowserWindowService", "SolsaTec.Client.Services.BrowserWindowService", ServiceLifetime.Scoped),
-                     ("SolsaTec.Shared.Services.IGetPrimaryRoleService", "SolsaTec.Shared.Services.GetPrimaryRoleService", ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Authorization.IAuthorizationHelper", "SolsaTec.Client.Authorization.AuthorizationHelper", ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Services.IContractingNavService", "SolsaTec.Client.Services.ContractingNavService", ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Shared.User.IUserProvider", "SolsaTec.Client.Shared.User.UserProvider", ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Authorization.AuthorizationHelper", null, ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.Navigation.INavMenuContentService", "SolsaTec.Client.Shared.Navigation.NavMenuContentService", ServiceLifetime.Scoped),
-                     ("SolsaTec.Client.Shared.Grids.GridHelper", null, ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Interop.BrowserStreamingHandler", null, ServiceLifetime.Transient),
-                     ("SolsaTec.Client.Services.ContentHelper", null, ServiceLifetime.Transient),
-                 })
-            services.Add(new ServiceDescriptor(main.GetType(service, true), main.GetType(implementation ?? service, true), lifetime));
-        services.AddTransient<SolsaTec.Shared.IGuidProvider, SolsaTec.Shared.GuidProvider>();
+        services.AddValidatorsFromAssemblyContaining<UploadRequiredDocumentModelValidator>();
+        services.AddScoped<IPipelineSSO, IPipelineSSO>();
+        services.AddScoped<FirelightSso, FirelightSso>();
+        services.AddScoped<WinflexSSO, WinflexSSO>();
+        services.AddScoped<EnsightSSO, EnsightSSO>();
+        services.AddScoped<JourneyGuide, JourneyGuide>();
+        services.AddScoped<IDemoSSO, DemoSSO>();
+        services.AddScoped<IBrowserWindowService, BrowserWindowService>();
+        services.AddTransient<IGlobalUserManagementService, GlobalUserManagementService>();
+        services.AddTransient<IGetPrimaryRoleService, GetPrimaryRoleService>();
         services.AddTransient<IIsInternalUserService, IsInternalUserService>();
-        services.AddTransient<SolsaTec.Server.Services.ITimeZoneProvider, SolsaTec.Server.Services.TimeZoneProvider>();
-        services.AddSingleton<ILazyCacheWrapper, LazyCacheWrapper>();
-        services.AddSingleton<IHttpFeatureFlagService, HttpFeatureFlagService>();
+        services.AddTransient<IAuthorizationHelper, AuthorizationHelper>();
+        services.AddTransient<IContractingListExport, ContractingListExport>();
+        services.AddTransient<IContractingNavService, ContractingNavService>();
+        services.AddScoped<IGuidProvider, GuidProvider>();
+        services.AddScoped<IToastService, ToastService>();
+        services.AddScoped<INotificationsService, NotificationsService>();
+        services.AddTransient<IEnumHelper, EnumHelper>();
+        services.AddScoped<IUserProvider, UserProvider>();
+        services.AddScoped<AuthorizationHelper>();
         services.AddSingleton<IAuthorizationHandler, RequireMfaHandler>();
-        services.AddAuthorizationCore(o => o.AddPolicy("RequireMfa", p => p.Requirements.Add(new RequireMfa())));
+        services.AddAuthorizationCore(options =>
+        {
+            options.AddPolicy("RequireMfa", policy => policy.Requirements.Add(new RequireMfa()));
+        });
+
         if (clientConfiguration.ClientConfiguration.IsGARVOLIN())
         {
+            DocupaceConfig docupaceConfig = new DocupaceConfig();
+            configuration.Bind("DocupaceConfig", docupaceConfig);
+            services.AddSingleton(docupaceConfig);
+            GentechConfig gentechConfig = new GentechConfig();
+            configuration.Bind("GentechConfig", gentechConfig);
+            services.AddSingleton(gentechConfig);
             services.AddScoped<PartnerStatusCache>();
             services.AddScoped<Fmp>();
             services.AddScoped<IGarvolinGateway, GarvolinGateway>();
         }
+        services.AddScoped<INavMenuContentService, NavMenuContentService>();
+        services.AddTransient<GridHelper>();
+        services.AddTransient<PolicyStatusUpdatesExporterFactory>();
+        services.AddTransient<AnnuityStatusUpdatesExport>();
+        services.AddTransient<LifeStatusUpdatesExport>();
+        services.AddTransient<InforceLifeBusinessExport>();
+        services.AddTransient<IssuedAnnuityBusinessExport>();
+        services.AddTransient<ContractStatusUpdatesExport>();
+        services.AddTransient<CommissionStatementsExport>();
+        services.AddTransient<BrowserStreamingHandler>();
+        services.AddTransient<IFileHelper, FileHelper>();
+        services.AddTransient<ContentHelper>();
+        services.AddTransient<ITimeZoneProvider, TimeZoneProvider>();
+        services.AddSingleton<ILazyCacheWrapper, LazyCacheWrapper>();
+        services.AddSingleton<IHttpFeatureFlagService, HttpFeatureFlagService>();
+        services.AddSingleton<IRolesService, RolesService>();
+        services.AddTransient<IContractingViewService, ContractingViewService>();
+        services.AddTelerikBlazor();
         services.AddMudServices();
+        services.AddBlazorApplicationInsights(true, false);
         services.AddBlazoredLocalStorage();
     }
 }
@@ -104,16 +148,38 @@ public abstract class PageTest : BunitContext
         Server = new StandInServer(settings.ToDictionary(s => s.Key, s => s.Value));
         _cookies.InnerHandler = Server.Server.CreateHandler();
         JSInterop.Mode = JSRuntimeMode.Loose;
+        JSInterop.Setup<BrowserWindowDimensions>("getBrowserWindowDimensions").SetResult(new BrowserWindowDimensions { Width = 1400, Height = 1000 });
         Register().GetAwaiter().GetResult();
     }
 
     /// <summary>A client to the stand-in server as the browser would have it (same cookies).</summary>
     protected HttpClient Http() => new(new AntiforgeryHandler { InnerHandler = _cookies }, false) { BaseAddress = new Uri(BaseAddress) };
 
+    /// <summary>False: the browser holds no session yet.</summary>
+    protected virtual bool SignIn => true;
+
+    /// <summary>The server setting that takes one of the configured user's permissions away.</summary>
+    protected static (string, string) WithoutPermission(string permission)
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "stubs/Server/appsettings.json")))
+            dir = dir.Parent;
+        var permissions = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir.FullName, "stubs/Server/appsettings.json")))!["User"]!["permissions"]!.AsArray();
+        return ($"User:Permissions:{permissions.Select(p => p.ToString()).ToList().IndexOf(permission)}", "None");
+    }
+
+    /// <summary>Renders the whole program at a path, as the browser would open it.</summary>
+    protected IRenderedComponent<App> Open(string path)
+    {
+        Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().NavigateTo(path);
+        return Render<App>();
+    }
+
     private async Task Register()
     {
         var http = Http();
-        await http.GetAsync("bff/login?returnUrl=/");
+        if (SignIn)
+            await http.GetAsync("bff/login?returnUrl=/");
         var clientConfiguration = new ClientConfigurationService(http);
         await clientConfiguration.LoadConfig();
         var config = new ConfigurationBuilder()
@@ -135,11 +201,23 @@ public abstract class PageTest : BunitContext
         Services.AddSingleton<IClientConfigurationService>(clientConfiguration);
         Services.AddBlazoredToast();
         Services.AddTransient(sp => sp.GetRequiredService<IHttpClientFactory>().CreateClient("SolsaTec.ServerAPI"));
+        Services.AddHttpClient<IIdentityServerClient, IdentityServerClient>(httpClient =>
+            httpClient.BaseAddress = new Uri($"{BaseAddress}identityserver-api/")).AddHttpMessageHandler<AntiforgeryHandler>();
+        Services.AddHttpClient<IPowerBiCatalogService, PowerBiCatalogService>(httpClient =>
+            httpClient.BaseAddress = new Uri($"{BaseAddress}powerbicatalog-api/")).AddHttpMessageHandler<AntiforgeryHandler>();
+        Services.AddHttpClient<IContractingService, ContractingService>(httpClient =>
+            httpClient.BaseAddress = new Uri(BaseAddress)).AddHttpMessageHandler<AntiforgeryHandler>();
+        Services.AddHttpClient<INotificationHttpClient, NotificationHttpClient>(httpClient =>
+            httpClient.BaseAddress = new Uri($"{BaseAddress}notifications/")).AddHttpMessageHandler<AntiforgeryHandler>();
+        Services.AddHttpClient<IAuditHttpClient, AuditHttpClient>(httpClient =>
+            httpClient.BaseAddress = new Uri(BaseAddress)).AddHttpMessageHandler<AntiforgeryHandler>();
         Invoke("ConfigureServices", builder, clientConfiguration);
         ProgramRegistrations.Add(Services, builder.Configuration, clientConfiguration);
         Services.AddBIBlazorAuthorization(opts => Invoke("ConfigureBI", builder, opts))
             .WithStaticTenantProvider(clientConfiguration.ClientConfiguration.WholesalerId);
         Services.AddCascadingAuthenticationState();
+        Services.RemoveAll<IAuthorizationService>(); // bUnit's placeholder; the program's own comes from AddAuthorizationCore
+        Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
     }
 
     private static void Set(object target, string property, object value) =>
@@ -154,10 +232,18 @@ public abstract class PageTest : BunitContext
         public string BaseAddress => PageTest.BaseAddress;
     }
 
-    public override async ValueTask DisposeAsync()
+    private bool _disposed;
+
+    /// <summary>Some services only dispose asynchronously, and xunit disposes test classes synchronously.</summary>
+    protected override void Dispose(bool disposing)
     {
-        await base.DisposeAsync();
-        await Server.DisposeAsync();
-        GC.SuppressFinalize(this);
+        if (disposing && !_disposed)
+        {
+            _disposed = true;
+            DisposeAsync().AsTask().GetAwaiter().GetResult();
+            Server.Dispose();
+            return;
+        }
+        base.Dispose(disposing);
     }
 }

@@ -7,10 +7,12 @@ namespace SolsaTec.Client.Services
     public class AnnuityRateWatchService : IAnnuityRateWatchService
     {
         public HttpClient _Http { get; }
-        private static readonly string _Url = "https://members.annuityratewatch.com/alvanix/?&ptid=";
-        public AnnuityRateWatchService(HttpClient http)
+        private readonly string _Url;
+        // The setting AnnuityRateWatchUrl points the frame elsewhere (e.g. at this site's server).
+        public AnnuityRateWatchService(HttpClient http, IConfiguration configuration)
         {
             _Http = http;
+            _Url = configuration["AnnuityRateWatchUrl"] ?? "https://members.annuityratewatch.com/alvanix/?&ptid=";
         }
         public async Task<string> GetUrlAsync(UserAccount userAccount)
         {

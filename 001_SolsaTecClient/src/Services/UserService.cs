@@ -128,7 +128,7 @@ namespace SolsaTec.Client.Services
                 var response = await _httpClient.PostAsJsonAsync(_httpClient.BaseAddress + "/AssociateUserInvitations", user);
                 var responseContent = await response.Content.ReadAsStringAsync();
 
-                return response.IsSuccessStatusCode ? System.Text.Json.JsonSerializer.Deserialize<UserManagementUserDTO>(responseContent) : null;
+                return response.IsSuccessStatusCode ? System.Text.Json.JsonSerializer.Deserialize<UserManagementUserDTO>(responseContent, new System.Text.Json.JsonSerializerOptions(System.Text.Json.JsonSerializerDefaults.Web)) : null;
             }, null);
         }
         public async Task<HttpResponseMessage?> UpdateUserAsync(UserManagementUserDTO user, string role)

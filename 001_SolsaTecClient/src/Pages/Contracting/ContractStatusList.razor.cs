@@ -539,6 +539,7 @@ public class ContractStatusList : ComponentBase
                     if(!string.IsNullOrEmpty(storedFilters.Search))
                     {
                         _initialSearchValue = storedFilters.Search;
+                        _searchValue = storedFilters.Search;
                     }
 
                     // Accepts only the three known grids; any other stored value keeps the grid

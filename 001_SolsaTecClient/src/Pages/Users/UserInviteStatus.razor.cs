@@ -54,6 +54,7 @@ namespace SolsaTec.Client.Pages.Users
         private const string MainTick = "<img src=\"./UserManagement/Tick Mark.svg\" alt=\"tick\">";
         private const string DetailTick = "<img src=\"./UserManagement/Tick Mark.svg\" alt srcset>";
 
+        [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
         public UserInviteStatus()
         {
         }

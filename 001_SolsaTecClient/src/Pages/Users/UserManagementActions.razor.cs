@@ -50,6 +50,7 @@ namespace SolsaTec.Client.Pages.Users
             }
         }
         public bool showActions { get; set; } = false;
+        [Microsoft.Extensions.DependencyInjection.ActivatorUtilitiesConstructor]
         public UserManagementActions() { }
         public UserManagementActions(GridRow gridRow)
         {

@@ -382,7 +382,7 @@ namespace SolsaTec.Client.Pages.Users
             bool userIsAssociate = UserIsAssociate(item);
             bool deleteResponse = userIsAssociate
                 ? await userService.RemoveAssociateUserAsync(new Guid(item.UserId))
-                : await userService.RemoveUserAsync(item.ContactId);
+                : await userService.RemoveUserAsync(new Guid(item.UserId));
 
             if (deleteResponse)
             {
@@ -1086,6 +1086,7 @@ namespace SolsaTec.Client.Pages.Users
             columns.AddAttribute(14, "Template", (RenderFragment<object>)(gridContext => cell =>
             {
                 cell.OpenComponent<UserInviteStatus>(0);
+                cell.SetKey(gridContext); // the cell reads its row once: a new row gets a new cell
                 cell.AddAttribute(1, "userManagementGridRow", gridContext as GridRow);
                 cell.CloseComponent();
             }));
@@ -1103,6 +1104,7 @@ namespace SolsaTec.Client.Pages.Users
                 cell.AddAttribute(4, "ChildContent", (RenderFragment)(actions =>
                 {
                     actions.OpenComponent<UserManagementActions>(0);
+                    actions.SetKey(gridContext);
                     actions.AddAttribute(1, "parentWholesalerUsermanagementPage", this);
                     actions.AddAttribute(2, "gridRow", gridContext as GridRow);
                     actions.CloseComponent();

@@ -53,7 +53,7 @@ public class DocupaceAlertDetailsGrid : ComponentBase
         builder.AddAttribute(12, "GridColumns", (RenderFragment)(columns =>
         {
             if (items == null || !items.Any()) return;
-            foreach (var (field, title) in new[] { ("AlertId", "AlertId"), ("AlertSubscription", "Category"), ("Subject", "Subject"), ("ClientName", "Client"), ("Received", "Received") })
+            foreach (var (field, title) in new[] { ("AlertId", "Alert Id"), ("AlertSubscription", "Category"), ("Subject", "Subject"), ("ClientName", "Client"), ("Received", "Received") })
             {
                 columns.OpenComponent<GridColumn>(13);
                 columns.SetKey(field);

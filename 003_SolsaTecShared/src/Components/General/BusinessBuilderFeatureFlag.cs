@@ -28,9 +28,13 @@ namespace SolsaTec.Shared.Components.General
         public EventCallback<bool> OnFeatureFlagInitialized { get; set; }
 
         private bool? _flagIsOn;
+        private string _checkedFlag;
 
+        /// <summary>Checks the flag once per flag name, so the host re-rendering on the callback does not check again.</summary>
         protected override async Task OnParametersSetAsync()
         {
+            if (_checkedFlag == RequiredFlag && _flagIsOn != null) return;
+            _checkedFlag = RequiredFlag;
             _flagIsOn = await FeatureFlagService.IsEnabledAsync(RequiredFlag);
             await OnFeatureFlagInitialized.InvokeAsync(_flagIsOn.Value);
         }

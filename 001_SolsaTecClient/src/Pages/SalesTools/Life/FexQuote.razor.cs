@@ -16,6 +16,9 @@ public class FexQuote : ComponentBase
 
     [Inject] private IFexQuoteService FexService { get; set; } = null!;
 
+    // The setting FexQuotesUrl points the quote frame elsewhere (e.g. at this site's server).
+    [Inject] private IConfiguration Configuration { get; set; } = null!;
+
     private IReadOnlyList<FexCarrierLinkDto> _carrierLinks = Array.Empty<FexCarrierLinkDto>();
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -26,7 +29,7 @@ public class FexQuote : ComponentBase
             return;
         }
 
-        builder.AddMarkupContent(1, "<div class=\"fex-iframe\"><iframe src='https://fexquotes.com/wqt/v1/webrate.pl?id=YOUR_FEXQUOTES_ID&fn=1&vrt=m&tgt=2&cpn=0&style=blackice' scrolling='0' frameborder='0' width='325px' height='425px' allowtransparency='true'><a href='https://fexquotes.com'>Final Expense Quote Engine</a></iframe></div>");
+        builder.AddMarkupContent(1, "<div class=\"fex-iframe\"><iframe src='" + (Configuration["FexQuotesUrl"] ?? "https://fexquotes.com/wqt/v1/webrate.pl?id=YOUR_FEXQUOTES_ID&fn=1&vrt=m&tgt=2&cpn=0&style=blackice") + "' scrolling='0' frameborder='0' width='325px' height='425px' allowtransparency='true'><a href='https://fexquotes.com'>Final Expense Quote Engine</a></iframe></div>");
         builder.OpenElement(2, "div");
         builder.AddAttribute(3, "class", "carrier-list");
         builder.AddMarkupContent(5, "<h3>Carrier Links</h3>");

@@ -12,6 +12,7 @@
 using System.Collections.ObjectModel;
 using System.Net;
 using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using SolsaTec.Client.Interop;
 using SolsaTec.Client.Services;
 using SolsaTec.Shared;
@@ -338,16 +339,13 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
 
                     if (requestFailed)
                     {
-                        // On a non-success status the dialog is cancelled right after this message
-                        // is set, so the caller sees a cancelled result rather than Ok.
+                        // On a non-success status the dialog stays open and shows this message.
                         _errorMessage = "Something went wrong, please try again later.";
-                        MudDialog.Cancel();
                     }
                     else
                     {
-                        // _errorMessage was cleared before the post, so on this path the Ok result
-                        // carries null.
-                        MudDialog.Close(DialogResult.Ok(_errorMessage));
+                        // The Ok result carries the uploaded documents the service sends back.
+                        MudDialog.Close(DialogResult.Ok(await response.Content.ReadFromJsonAsync<List<ContractRequirementDocumentCache>>()));
                     }
                  }
             }

@@ -1,4 +1,4 @@
-namespace SolsaTec.Shared.Components
+namespace SolsaTec.Shared.Components.Buttons
 {
     public enum BusinessBuilderSizeOptions
     {
