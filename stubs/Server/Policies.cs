@@ -57,7 +57,7 @@ public static class Policies
                         ["caseId"] = caseId.ToString(), ["documentId"] = list.Max(a => (int?)a["documentId"]) + 1 ?? 1,
                         ["title"] = file.FileName, ["createdBy"] = $"{user.GivenName} {user.FamilyName}",
                         ["createdOn"] = DateTime.UtcNow.ToString("s"), ["fileName"] = file.FileName,
-                        ["contentType"] = file.ContentType ?? "application/octet-stream", ["data"] = Convert.ToBase64String(buffer.ToArray()),
+                        ["contentType"] = ContentType(file), ["data"] = Convert.ToBase64String(buffer.ToArray()),
                         ["comments"] = form["Comments"].ToString(), ["lineOfBusiness"] = form["LineOfBusiness"].ToString(),
                     });
             }
@@ -130,12 +130,12 @@ public static class Policies
         {
             if (Bff.Current(c) == null) return Results.Unauthorized();
             var name = Store.Text(body, "name")?.Trim();
-            if (string.IsNullOrEmpty(name)) return Results.BadRequest("A carrier name is required.");
+            if (string.IsNullOrEmpty(name)) return Results.Text("A carrier name is required.", statusCode: 400);
             lock (store.Lock)
             {
                 var list = store.Array("commissionCarriers");
                 if (list.Any(x => string.Equals(Store.Text(x, "name"), name, StringComparison.OrdinalIgnoreCase)))
-                    return Results.Conflict($"The carrier {name} is already in the list.");
+                    return Results.Text($"The carrier {name} is already in the list.", statusCode: 409);
                 list.Add(new JsonObject { ["name"] = name });
             }
             return Results.Ok();
@@ -169,13 +169,14 @@ public static class Policies
         return Results.Json(Store.Query(items, Without(q, "startDate", "endDate")).Items);
     }
 
-    /// <summary>Pending (or active) contracts of the scope, from the contracting data.</summary>
+    /// <summary>Contracts of the scope (the contracting stand-in fills "pendingContracts"): in progress, or active.</summary>
     private static IResult Contracts(HttpContext c, IConfiguration config, Store store, string wid, string tier, string cid, string kind)
     {
         if (Bff.Current(c) == null) return Results.Unauthorized();
         if (kind is not ("pending" or "active")) return Results.NotFound();
         var items = InScope(config, store.Array("pendingContracts"), wid, tier, cid)
-            .Where(x => (Store.Text(x, "contractStatus") == "Active") == (kind == "active"));
+            .Where(x => Store.Text(x, "contractStatus") is var status && (kind == "active" ? status == "Active"
+                : status is not ("Active" or "Inactive" or "Withdrawn" or "Declined" or "Terminated")));
         return Results.Json(Store.Query(items, c.Request.Query).Items);
     }
 
@@ -184,6 +185,12 @@ public static class Policies
         !Guid.TryParse(wid, out var w) || w != Guid.Parse(config.Tenant().WholesalerId) ? []
         : items.Where(x => tier == null
             || Same(Store.Text(x, "agentContactId"), cid) || tier == "subshops" && Same(Store.Text(x, "subshopContactId"), cid)).ToList();
+
+    /// <summary>The file's content type, else the one its extension tells.</summary>
+    private static string ContentType(IFormFile file) =>
+        !string.IsNullOrEmpty(file.ContentType) && file.ContentType != "application/octet-stream" ? file.ContentType
+        : new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider().TryGetContentType(file.FileName, out var type) ? type
+        : "application/octet-stream";
 
     private static bool Same(string a, string b) => Guid.TryParse(a, out var x) && Guid.TryParse(b, out var y) && x == y;
 

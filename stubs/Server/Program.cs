@@ -17,6 +17,7 @@ app.MapPermissions();
 app.MapPowerBiCatalog();
 app.MapContent();
 app.MapNotifications();
+app.MapAnalytics();
 app.MapBbApi();
 app.MapGarvolin();
 app.MapSsoLanding();

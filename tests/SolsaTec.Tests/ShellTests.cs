@@ -1,6 +1,7 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using SolsaTec.Client.Shared.Navigation;
 
 namespace SolsaTec.Tests;
 
@@ -19,6 +20,63 @@ public class ShellTests : PageTest
             Assert.Equal("43f1eaf1-04a4-5851-a177-0f70e91e26f0", JSInterop.VerifyInvoke("PowerBIFunctions.showReport").Arguments[1]?.ToString());
         }, Wait);
         Assert.Contains("Marketing", app.Find(".nav-menu").TextContent);
+    }
+
+    [Fact]
+    public void Side_menu_toggles_and_the_footer_opens_the_privacy_notice()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains("Dashboard", app.Find(".nav-menu").TextContent), Wait);
+        Assert.DoesNotContain("collapse", app.Find(".sidebar").ClassName);
+        app.Find(".navbar-toggler").Click();
+        app.WaitForAssertion(() => Assert.Contains("collapse", app.Find(".sidebar").ClassName), Wait);
+
+        Assert.DoesNotContain("Personal Privacy Disclosure", app.Markup);
+        app.FindAll("footer b").Single(b => b.TextContent.StartsWith("Important Information")).Click();
+        app.WaitForAssertion(() => Assert.Contains("Personal Privacy Disclosure", app.Markup), Wait);
+    }
+
+    [Fact]
+    public void Sign_out_goes_to_the_logout_address_of_the_session()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.TextContent == "Dana"), Wait);
+        app.FindAll("a").First(a => a.TextContent == "Dana").Click();
+        app.WaitForAssertion(() => Assert.StartsWith("/bff/logout?sid=", app.FindAll("a").First(a => a.TextContent == "Sign Out").GetAttribute("href")), Wait);
+    }
+
+    [Fact]
+    public void Sales_tool_asks_the_server_for_a_token_and_a_refused_token_shows_the_error()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains("Sales Tools", app.Find(".nav-menu").TextContent), Wait);
+        var menu = app.FindComponent<SalesToolsMenu>();
+        menu.Find("a.nav-link").Click();
+        menu.WaitForAssertion(() => menu.FindAll(".nav-link").First(l => l.TextContent.Trim() == "Life").Click(), Wait);
+        menu.WaitForAssertion(() => menu.FindAll("a").First(a => a.TextContent.Contains("LifePipe Quote")).Click(), Wait);
+        app.WaitForAssertion(() => Assert.False(string.IsNullOrEmpty(JSInterop.VerifyInvoke("iPipelineFunctions.openTool").Arguments[2]?.ToString())), Wait);
+
+        var config = Server.Services.GetRequiredService<Microsoft.Extensions.Configuration.IConfiguration>();
+        foreach (var permission in new[] { "BBIGo", "BBLifePipeQuote", "BBIPipelineNeedsAnalysis", "BBIPipelineProductList", "BBIPipelineForms" })
+            config[WithoutPermission(permission).Item1] = "None";
+        menu.FindAll("a").First(a => a.TextContent.Contains("LifePipe Quote")).Click();
+        app.WaitForAssertion(() => Assert.Contains("Error", app.Find(".blazored-toast-container").TextContent), Wait);
+    }
+
+    [Fact]
+    public void Dev_token_page_shows_the_token_and_copies_it()
+    {
+        var app = Open("/dev/token");
+        app.WaitForAssertion(() => Assert.Contains("Debug Claims", app.Markup), Wait);
+        app.FindAll("button").First(b => b.TextContent.Contains("Copy")).Click();
+        JSInterop.VerifyInvoke("clipboardCopy.copyText");
+    }
+
+    [Fact]
+    public void Support_center_lists_the_user_management_guide_for_a_user_manager()
+    {
+        var app = Open("/information/support-center");
+        app.WaitForAssertion(() => Assert.Contains("User Management Guide", app.Markup), Wait);
     }
 
     [Fact]

@@ -64,7 +64,7 @@ namespace BIUsers.Authorization.Blazor
 
         protected override async Task OnParametersSetAsync()
         {
-            _isAuthorized = null;
+            // A re-check keeps showing the last answer, so that what it wraps is not rebuilt.
             _state = AuthenticationState == null ? new AuthenticationState(new ClaimsPrincipal()) : await AuthenticationState;
             _isAuthorized = _state.User.Identity?.IsAuthenticated == true
                 && (RequiredPermission == null || await AuthorizationService.HasPermissionAsync(RequiredPermission.Value))

@@ -1,6 +1,5 @@
 using SolsaTec.Shared;
 using BrokersFinancialApiGateway.DTO;
-using UserManagementUserDTO = BrokersFinancialApiGateway.DTO.UserManagementUserDTO;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
@@ -34,9 +33,10 @@ namespace SolsaTec.Client.Pages.Users
                 UserId = user.UserId,
                 FirstName = user.FirstName,
                 LastName = user.LastName,
-                Email = user.Email.Trim(),
+                Email = user.Email?.Trim(),
                 Phone = user.Phone,
                 TwoFactorEnabled = user.TwoFactorEnabled,
+                TermsAccepted = user.TermsAccepted,
                 Role = user.Role.GetValueOrDefault(),
                 Usernames = ssoUsernames.Where(s => !string.IsNullOrEmpty(s.Username)).Select(s =>
                         new ExternalUsernameDTO

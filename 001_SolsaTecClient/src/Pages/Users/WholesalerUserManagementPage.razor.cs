@@ -242,6 +242,8 @@ namespace SolsaTec.Client.Pages.Users
             else
             {
                 ToastService.ShowError("Error adding new user.");
+                _createButtonEnabled = true; // the dialog stays open to correct and resend
+                _createButtonText = "Invite";
             }
         }
 
@@ -513,6 +515,7 @@ namespace SolsaTec.Client.Pages.Users
                 _editItem.ContactId = item.ContactId;
                 _fullNameOfInvitee = item.FirstName + " " + item.LastName;
                 _inviteDialogVisible = true;
+                StateHasChanged();
             }
             else
             {

@@ -19,7 +19,7 @@ namespace SolsaTec.Shared.Components.Buttons
             builder.AddAttribute(1, "Variant", Variant.Filled);
             builder.AddAttribute(2, "Color", Color.Primary);
             builder.AddAttribute(3, "Disabled", Disabled || Processing);
-            builder.AddAttribute(4, "OnClick", EventCallback.Factory.Create(this, () => OnClick.InvokeAsync()));
+            builder.AddAttribute(4, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => OnClick.InvokeAsync()));
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(b =>
             {
                 if (Processing)

@@ -24,7 +24,8 @@ namespace SolsaTec.Shared.Components.Inputs
             builder.AddAttribute(1, "class", "d-flex align-center gap-2 business-builder-date-range");
             builder.OpenComponent<MudDateRangePicker>(2);
             builder.AddAttribute(3, "DateRange", DateRange);
-            builder.AddAttribute(4, "DateRangeChanged", EventCallback.Factory.Create<DateRange>(this, value => DateRangeChanged.InvokeAsync(value)));
+            // Passed through, so that the owner of the range renders the change (and this picker with it).
+            builder.AddAttribute(4, "DateRangeChanged", DateRangeChanged);
             builder.AddAttribute(5, "Label", "Date Range");
             builder.AddAttribute(6, "Variant", Variant.Outlined);
             builder.AddAttribute(7, "AutoClose", true);

@@ -32,7 +32,7 @@ namespace SolsaTec.Shared.Components.Modals
             builder.OpenComponent<MudIconButton>(12);
             builder.AddAttribute(13, "Icon", Icons.Material.Filled.Close);
             builder.AddAttribute(14, "aria-label", "Close");
-            builder.AddAttribute(15, "OnClick", EventCallback.Factory.Create(this, () => OnClosedClicked.InvokeAsync()));
+            builder.AddAttribute(15, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => OnClosedClicked.InvokeAsync()));
             builder.CloseComponent();
             builder.CloseElement();
             builder.OpenElement(16, "div");

@@ -16,7 +16,7 @@ public class FexQuote : ComponentBase
 
     [Inject] private IFexQuoteService FexService { get; set; } = null!;
 
-    // The setting FexQuotesUrl points the quote frame elsewhere (e.g. at this site's server).
+    // The settings FexQuotesUrl and FexQuotesDemoImageUrl point the quote frame and the demo picture elsewhere (e.g. at this site's server).
     [Inject] private IConfiguration Configuration { get; set; } = null!;
 
     private IReadOnlyList<FexCarrierLinkDto> _carrierLinks = Array.Empty<FexCarrierLinkDto>();
@@ -25,7 +25,7 @@ public class FexQuote : ComponentBase
     {
         if (ClientConfiguration.ClientConfiguration.IsDemo())
         {
-            builder.AddMarkupContent(0, "<div class=\"container-fluid\"><img id=\"fex-quote-screenshot\" src=\"https://assets.example/sites/demo/FEXSalesTools.PNG\" alt=\"Final Expense Quote Tool Screenshot\"></div>");
+            builder.AddMarkupContent(0, "<div class=\"container-fluid\"><img id=\"fex-quote-screenshot\" src=\"" + (Configuration["FexQuotesDemoImageUrl"] ?? "https://assets.example/sites/demo/FEXSalesTools.PNG") + "\" alt=\"Final Expense Quote Tool Screenshot\"></div>");
             return;
         }
 

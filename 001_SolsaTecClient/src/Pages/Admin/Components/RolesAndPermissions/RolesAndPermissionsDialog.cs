@@ -175,12 +175,12 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
             builder.OpenComponent<MudSwitch<bool>>(37);
             // One-way binding: the switch shows PermissionEnabled, and the CheckedChanged handler
             // updates that value itself.
-            builder.AddAttribute(38, "Checked", PermissionEnabled);
+            builder.AddAttribute(38, "Value", PermissionEnabled);
             builder.AddAttribute(39, "Color", (object)Color.Primary);
             builder.AddAttribute(40, "LabelPosition", (object)LabelPosition.End);
             // The handler ignores the value the switch reports and flips the current state. This
             // works because every change event is a single toggle of what the switch last showed.
-            builder.AddAttribute(41, "CheckedChanged", EventCallback.Factory.Create<bool>(this, OnCheckedChanged));
+            builder.AddAttribute(41, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnCheckedChanged));
             builder.AddAttribute(42, "Style", "margin-top: 4px;");
             builder.CloseComponent();
             builder.AddMarkupContent(43, " ");

@@ -115,7 +115,8 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
 
                 response.EnsureSuccessStatusCode();
                 var base64Value = await response.Content.ReadAsByteArrayAsync();
-                Visible = false;
+                CurrentDocument = document;
+                Visible = true;
                 DataUrl = "data:image/jpeg;base64," + Convert.ToBase64String(base64Value);
             }
             catch (Exception)
