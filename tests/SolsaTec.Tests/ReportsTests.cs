@@ -55,7 +55,7 @@ public abstract class ReportPageTest((string, string)[] settings) : PageTest(set
 
     protected void Export(IRenderedComponent<App> app, string fileStart)
     {
-        app.InvokeAsync(() => app.Find("img[src*=download-icon]").Click()).Wait();
+        Do(app, () => app.Find("img[src*=download-icon]").Click());
         app.WaitForAssertion(() => Assert.StartsWith(fileStart, SavedFile()), Wait);
     }
 
@@ -69,8 +69,10 @@ public abstract class ReportPageTest((string, string)[] settings) : PageTest(set
 
     protected string ShownReport() => JSInterop.Invocations["PowerBIFunctions.showReport"].LastOrDefault().Arguments?[1]?.ToString();
 
-    protected static void Submit(IRenderedComponent<App> app) =>
-        app.InvokeAsync(() => app.FindAll("button").First(b => b.TextContent.Trim() == "Submit").Click()).Wait();
+    /// <summary>Finds and acts in one go on the renderer's thread, so that no render comes between.</summary>
+    protected static void Do(IRenderedComponent<App> app, Action action) => app.InvokeAsync(action).Wait();
+
+    protected static void Submit(IRenderedComponent<App> app) => Do(app, () => app.FindAll("button").First(b => b.TextContent.Trim() == "Submit").Click());
 
     protected static int Rows(IRenderedComponent<App> app) => app.FindAll("tr.k-master-row").Count;
 }
@@ -84,18 +86,21 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
         var app = OpenAndWait("/reports/life/status-updates", "Pending Policies");
         app.WaitForAssertion(() => Assert.Equal(9, Rows(app)), Wait);
         Assert.Contains("88,100.00", app.Markup);
-        app.Find("input[placeholder='Search...']").Input("Lumen");
+        Do(app, () => app.Find("input[placeholder='Search...']").Input("Lumen"));
         app.WaitForAssertion(() => Assert.Equal(5, Rows(app)), Wait);
-        app.Find("a.k-i-expand").Click();
+        Do(app, () => app.Find("a.k-i-expand").Click());
         app.WaitForAssertion(() => Assert.Single(app.FindAll(".requirements-grid tr.alerted")), Wait);
 
         RowMenu(app, 1, "Add a Note");
-        app.Find(".k-window form").Submit(); // no text yet
+        Do(app, () => app.Find(".k-window form").Submit()); // no text yet
         Assert.Contains("Please enter a note.", app.Markup);
-        app.Find("#note").Change("Please call the client about the exam.");
-        app.Find(".k-window form").Submit();
-        app.WaitForAssertion(() => Assert.Contains("Your note has been received", app.Markup), Wait);
-        Assert.Empty(app.FindAll(".k-window"));
+        Do(app, () => app.Find("#note").Change("Please call the client about the exam."));
+        Do(app, () => app.Find(".k-window form").Submit());
+        app.WaitForAssertion(() =>
+        {
+            Assert.Contains("Your note has been received", app.Markup);
+            Assert.Empty(app.FindAll(".k-window"));
+        }, Wait);
         Export(app, "LifeStatusReport_");
     }
 
@@ -109,19 +114,19 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
 
         RowMenu(app, 0, "Attach Document");
         app.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Transfer form, signed.", "transfer.txt"));
-        app.Find("button.k-upload-selected").Click();
+        Do(app, () => app.Find("button.k-upload-selected").Click());
         app.WaitForAssertion(() => Assert.Contains("transfer.txt attached to policy", app.Markup), Wait);
-        app.Find(".k-window-action").Click();
+        Do(app, () => app.Find(".k-window-action").Click());
 
         RowMenu(app, 0, "View Documents");
         app.WaitForAssertion(() => Assert.Contains("transfer.txt", app.Find("#docListView").TextContent), Wait);
         RowMenu(app, 0, "Preview");
         app.WaitForAssertion(() => Assert.Contains("image/svg+xml",
             JSInterop.Invocations["FileOperations.getBlobUrl"].Last().Arguments[1]?.ToString()), Wait);
-        app.Find(".k-window-action").Click();
+        Do(app, () => app.Find(".k-window-action").Click());
         RowMenu(app, 0, "Download");
         app.WaitForAssertion(() => Assert.Equal("transfer.txt", SavedFile()), Wait);
-        app.FindAll("span").First(s => s.TextContent == "Back").Click();
+        Do(app, () => app.FindAll("span").First(s => s.TextContent == "Back").Click());
         Assert.Contains("Pending Policies", app.Markup);
     }
 
@@ -192,7 +197,7 @@ public class ContractStatusReportTests() : ReportPageTest([.. With("ViewWholesal
         Export(app, "ContractStatusReport_");
         RowMenu(app, 0, "View Documents");
         app.WaitForAssertion(() => Assert.Equal("Annuity", app.Find("#lineOfBusiness").TextContent), Wait);
-        Click(app, "span", "Back");
+        Do(app, () => Click(app, "span", "Back"));
         Assert.Contains("Total Contracts in Report", app.Markup);
     }
 }
@@ -218,8 +223,8 @@ public class CommissionStatementsTests() : ReportPageTest([])
         Submit(app);
         app.WaitForAssertion(() => Assert.Equal(2, Rows(app)), Wait);
         Assert.All(app.FindAll("tr.k-master-row"), r => Assert.Contains("Pending Approval", r.TextContent));
-        app.Find("a.k-i-expand").Click();
-        Assert.Contains("Marketing Agreement", app.Find(".k-detail-row").TextContent);
+        Do(app, () => app.Find("a.k-i-expand").Click());
+        app.WaitForAssertion(() => Assert.Contains("Marketing Agreement", app.Find(".k-detail-row").TextContent), Wait);
         Export(app, $"CommissionTransactions_{DateTime.Today.AddDays(-60):MM_dd_yyyy}");
     }
 }

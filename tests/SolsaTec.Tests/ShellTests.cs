@@ -110,3 +110,44 @@ public class SignedOutTests : PageTest
         app.WaitForAssertion(() => Assert.Contains("/bff/login?returnUrl=%2Finformation%2Fterms-of-use", navigation.Uri), TimeSpan.FromSeconds(15));
     }
 }
+
+public class GarvolinShellTests() : PageTest(("Tenant", "garvolin"))
+{
+    [Fact]
+    public void Market_countdown_counts_and_an_sso_menu_entry_posts_the_partner_form()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains("Countdown to Market", app.Find(".nav-menu").TextContent), TimeSpan.FromSeconds(15));
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.TextContent.Contains("Commissions")), TimeSpan.FromSeconds(15));
+
+        app.FindAll("a").First(a => a.TextContent.Contains("Commissions")).Click();
+        app.WaitForAssertion(() => Assert.Contains("/sso-landing/", JSInterop.VerifyInvoke("garvolinSso.submitForm").Arguments[1]?.ToString()), TimeSpan.FromSeconds(15));
+    }
+}
+
+public class GarvolinWithoutGentechTests() : PageTest(("Tenant", "garvolin"), ("User:SsoAccounts:0:SsoType", "NONE"))
+{
+    [Fact]
+    public void Without_the_partner_account_the_sso_menu_entry_is_a_plain_link()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.TextContent.Contains("Commissions")), TimeSpan.FromSeconds(15));
+        Assert.StartsWith("/sso-landing/", app.FindAll("a").First(a => a.TextContent.Contains("Commissions")).GetAttribute("href"));
+    }
+}
+
+public class DemoShellTests() : PageTest(("Tenant", "demo"))
+{
+    [Fact]
+    public void On_a_demo_site_a_sales_tool_opens_its_demo_screenshot()
+    {
+        var app = Open("/");
+        app.WaitForAssertion(() => Assert.Contains("Sales Tools", app.Find(".nav-menu").TextContent), TimeSpan.FromSeconds(15));
+        var menu = app.FindComponent<SalesToolsMenu>();
+        menu.Find("a.nav-link").Click();
+        menu.WaitForAssertion(() => menu.FindAll(".nav-link").First(l => l.TextContent.Trim() == "Life").Click(), TimeSpan.FromSeconds(15));
+        menu.WaitForAssertion(() => menu.FindAll("a").First(a => a.TextContent.Contains("LifePipe Quote")).Click(), TimeSpan.FromSeconds(15));
+        app.WaitForAssertion(() => Assert.EndsWith(".png", JSInterop.VerifyInvoke("open").Arguments[0]?.ToString()), TimeSpan.FromSeconds(15));
+        JSInterop.VerifyNotInvoke("iPipelineFunctions.openTool");
+    }
+}

@@ -89,6 +89,7 @@ public class RequestServicesMenu : ComponentBase, IDisposable
             return;
         }
 
-        Navigation.NavigateTo(item.Url);
+        if (item.Url is not null)
+            Navigation.NavigateTo(item.Url);
     }
 }
