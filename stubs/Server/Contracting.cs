@@ -129,7 +129,7 @@ public static class Contracting
                 var doc = new
                 {
                     documentId = Guid.NewGuid().ToString(), documentTitle = file.FileName, uploadedBy = $"{user.GivenName} {user.FamilyName}",
-                    contentType = file.ContentType ?? "application/octet-stream", createdOn = DateTime.Now.ToString("s"),
+                    contentType = ContentType(file), createdOn = DateTime.Now.ToString("s"),
                 };
                 var stored = (JsonObject)JsonNode.Parse(System.Text.Json.JsonSerializer.Serialize(doc))!;
                 stored["contractDetailId"] = Store.Text(contract, "contractDetailId");
@@ -191,7 +191,7 @@ public static class Contracting
                     {
                         ["contractId"] = contractId.ToString(), ["documentId"] = 90000 + list.Count, ["documentTitle"] = file.FileName,
                         ["uploadedBy"] = $"{user.GivenName} {user.FamilyName}", ["createdOn"] = DateTime.Now.ToString("s"), ["pageCount"] = 1,
-                        ["contentType"] = file.ContentType ?? "application/octet-stream", ["data"] = Convert.ToBase64String(buffer.ToArray()),
+                        ["contentType"] = ContentType(file), ["data"] = Convert.ToBase64String(buffer.ToArray()),
                         ["comments"] = form["Comments"].ToString(), ["lineOfBusiness"] = form["LineOfBusiness"].ToString(),
                     });
                 }
@@ -339,6 +339,11 @@ public static class Contracting
             }).ToArray()),
         };
     }).ToArray());
+
+    /// <summary>The part's type, or the one its file name gives when the browser sent none.</summary>
+    private static string ContentType(IFormFile file) =>
+        file.ContentType is { Length: > 0 } type && type != "application/octet-stream" ? type
+        : new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider().TryGetContentType(file.FileName, out var guessed) ? guessed : "application/octet-stream";
 
     private static bool Same(JsonNode node, string property, Guid id) => Guid.TryParse(Store.Text(node, property), out var g) && g == id;
 

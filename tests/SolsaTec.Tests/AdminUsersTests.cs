@@ -31,6 +31,10 @@ public abstract class AdminTest((string, string)[] settings) : PageTest(settings
         select.Change(select.QuerySelectorAll("option").First(o => o.TextContent.Trim() == text).GetAttribute("value"));
     }, Wait);
 
+    /// <summary>Finds and clicks in one go on the renderer's thread, so no render comes between (retried until found).</summary>
+    protected static void Click(IRenderedComponent<App> app, Func<IElement> find) =>
+        app.WaitForAssertion(() => app.InvokeAsync(() => find().Click()).GetAwaiter().GetResult(), Wait);
+
     protected JsonArray Data(string name) => Server.Services.GetRequiredService<Store>().Array(name);
 }
 
@@ -40,9 +44,9 @@ public class WholesalerUserManagementTests() : AdminTest([])
 
     private void Menu(IRenderedComponent<App> app, string row, string item)
     {
-        app.WaitForAssertion(() => Row(app, row).QuerySelector(".threedots")!.Click(), Wait);
-        app.FindAll(".dotsData .row").First(r => r.TextContent.Contains(item)).Click();
-        app.WaitForAssertion(() => Button(app, "Yes").Click(), Wait);
+        Click(app, () => Row(app, row).QuerySelector(".threedots")!);
+        Click(app, () => app.FindAll(".dotsData .row").First(r => r.TextContent.Contains(item)));
+        Click(app, () => Button(app, "Yes"));
     }
 
     [Fact]
@@ -52,11 +56,11 @@ public class WholesalerUserManagementTests() : AdminTest([])
         Select(app, "thead select", -1, "Office Admin");
         app.WaitForAssertion(() => Assert.Equal(["Priya", "Sofia"], app.FindAll("tbody tr td:nth-child(2)").Select(c => c.TextContent).Order()), Wait);
         Select(app, "thead select", -1, "(All)");
-        Row(app, "Lena").QuerySelector(".k-hierarchy-cell a")!.Click();
-        app.WaitForAssertion(() => Assert.Contains("Associates: Nora Quinn", app.Markup), Wait);
-        app.FindAll("th").First(h => h.TextContent.Contains("First Name")).Click();
+        Click(app, () => Row(app, "Lena").QuerySelector(".k-hierarchy-cell a")!);
+        app.WaitForAssertion(() => Assert.Contains("Nora Quinn", app.FindAll("tbody tr").First(r => r.TextContent.Contains("Associates")).TextContent), Wait);
+        Click(app, () => app.FindAll("th").First(h => h.TextContent.Contains("First Name")));
         app.WaitForAssertion(() => Assert.Equal("Bianca", app.Find("tbody tr td:nth-child(2)").TextContent), Wait);
-        Button(app, "2", ".k-grid-pager").Click();
+        Click(app, () => Button(app, "2", ".k-grid-pager"));
         app.WaitForAssertion(() => Assert.Contains("11 - 15 of 15", app.Markup), Wait);
         // an invitation cell belongs to its own row after paging: Samuel, never invited, sits where Dana (done) was on page 1
         app.WaitForAssertion(() => Assert.DoesNotContain("Agreed Term", Row(app, "Samuel").TextContent), Wait);
@@ -66,8 +70,8 @@ public class WholesalerUserManagementTests() : AdminTest([])
     public void Adds_a_user_only_with_an_email()
     {
         var app = Users();
-        Button(app, "Add User").Click();
-        app.Find("#firstNameTextBox").Input("Kira");
+        Click(app, () => Button(app, "Add User"));
+        app.WaitForAssertion(() => app.Find("#firstNameTextBox").Input("Kira"), Wait);
         app.Find("#lastNameTextBox").Input("Vance");
         app.Find(".k-window form").Submit();
         app.WaitForAssertion(() => Assert.Contains("Email address required", app.Markup), Wait);
@@ -78,34 +82,40 @@ public class WholesalerUserManagementTests() : AdminTest([])
     }
 
     [Fact]
-    public void Edits_invites_reinvites_adds_an_associate_and_removes_by_user_id()
+    public void Edits_invites_reinvites_and_adds_an_associate()
     {
         var app = Users();
-        app.WaitForAssertion(() => Button(app, "2", ".k-grid-pager").Click(), Wait);
-        app.WaitForAssertion(() => Row(app, "Bianca").QuerySelector(".threedots")!.Click(), Wait);
-        app.FindAll(".dotsData .row").First(r => r.TextContent.Contains("Edit")).Click();
+        Click(app, () => Button(app, "2", ".k-grid-pager"));
+        Click(app, () => Row(app, "Bianca").QuerySelector(".threedots")!);
+        Click(app, () => app.FindAll(".dotsData .row").First(r => r.TextContent.Contains("Edit")));
         Select(app, ".k-window select", 0, "Office Admin");
-        Button(app, "Update").Click();
+        Click(app, () => Button(app, "Update"));
         app.WaitForAssertion(() => Assert.Contains("Office Admin", Row(app, "Bianca").TextContent), Wait);
 
-        Button(app, "1", ".k-grid-pager").Click();
+        Click(app, () => Button(app, "1", ".k-grid-pager"));
         Menu(app, "Victor", "Invite");
         app.WaitForAssertion(() => Assert.NotNull(Store.Text(Data("wholesalerUsers").First(u => Store.Text(u, "firstName") == "Victor"), "userId")), Wait);
         Menu(app, "Ethan", "Reinvite");
         app.WaitForAssertion(() => Assert.Equal(2, (Data("wholesalerUsers").First(u => Store.Text(u, "firstName") == "Ethan")["invite"]!["history"] as JsonArray)!.Count + 1), Wait);
 
-        app.WaitForAssertion(() => Row(app, "Lena").QuerySelector(".threedots")!.Click(), Wait);
-        app.FindAll(".dotsData .row").First(r => r.TextContent.Contains("Add Associate")).Click();
+        Click(app, () => Row(app, "Lena").QuerySelector(".threedots")!);
+        Click(app, () => app.FindAll(".dotsData .row").First(r => r.TextContent.Contains("Add Associate")));
         var inputs = app.FindAll(".k-window input");
         inputs[0].Input("Paul"); inputs[1].Input("Ng"); inputs[2].Input("paul.ng@lansator.example");
         app.FindAll(".k-window form").Last().Submit();
         app.WaitForAssertion(() => Assert.Contains("Paul Ng", Data("wholesalerUsers").First(u => Store.Text(u, "firstName") == "Lena")["associateUsers"]!.ToJsonString()), Wait);
+    }
 
+    [Fact]
+    public void Removes_after_the_confirm_dialog_by_user_id()
+    {
+        var app = Users();
         var owen = Data("wholesalerUsers").First(u => Store.Text(u, "firstName") == "Owen");
         Menu(app, "Owen", "Remove");
         app.WaitForAssertion(() => Assert.DoesNotContain(app.FindAll("tbody tr"), r => r.TextContent.Contains("Owen")), Wait);
-        app.WaitForAssertion(() => Assert.Contains(Data("notificationsDisabled"), id => id!.ToString() == Store.Text(owen, "userId").ToLower()), Wait);
-        Assert.Equal(Store.Text(owen, "userId").ToLower(), Store.Text(Data("auditLog").Last(), "PrimaryKey"));
+        // audited, and notifications switched off, for the removed user's id (not the contact id)
+        app.WaitForAssertion(() => Assert.Equal(Store.Text(owen, "userId").ToLower(), Store.Text(Data("auditLog").LastOrDefault(), "PrimaryKey")), Wait);
+        app.WaitForAssertion(() => Assert.Equal(Store.Text(owen, "userId").ToLower(), Data("notificationsDisabled").LastOrDefault()?.ToString()), Wait);
     }
 }
 
@@ -115,10 +125,10 @@ public class AdministrationTests() : AdminTest([])
     public void Excluding_a_user_from_a_role_permission_is_saved()
     {
         var app = OpenAndWait("/admin/roles-and-permissions", "Marketing Materials");
-        Row(app, "Marketing Materials").QuerySelectorAll("button").First(b => b.TextContent.Trim() == "View/Edit").Click(); // Agent role
+        Click(app, () => Row(app, "Marketing Materials").QuerySelectorAll("button").First(b => b.TextContent.Trim() == "View/Edit")); // Agent role
         app.WaitForAssertion(() => Row(app, "Lena").QuerySelector("input")!.Change(true), Wait);
-        app.Find(".move-right").Click();
-        Button(app, "Save & Close").Click();
+        Click(app, () => app.Find(".move-right"));
+        Click(app, () => Button(app, "Save & Close"));
         app.WaitForAssertion(() => Assert.Equal(2, Server.Services.GetRequiredService<Store>()["rolesAndPermissions"]!["exclusions"]!.AsArray()
             .Count(e => (int)e!["permissionId"]! == 501 && (int)e["roleId"]! == 1)), Wait);
     }
@@ -138,7 +148,7 @@ public class AdministrationTests() : AdminTest([])
     public void Publishes_materials_and_feature_notices_but_not_empty_ones()
     {
         var app = OpenAndWait("/admin/publish-notifications", "New Features");
-        app.FindAll("button").First(b => b.TextContent.Trim() == "Send").Click();
+        Click(app, () => app.FindAll("button").First(b => b.TextContent.Trim() == "Send"));
         app.WaitForAssertion(() => Assert.Single(Data("publishedNotices")), Wait);
         app.Find("form").Submit();
         app.WaitForAssertion(() => Assert.Contains("Feature/Enhancement description is required.", app.Markup), Wait);
@@ -152,14 +162,14 @@ public class AdministrationTests() : AdminTest([])
     public void Carriers_are_added_but_not_without_a_name_and_deleted()
     {
         var app = OpenAndWait("/admin/commission-carriers-administration", "Lumen Life");
-        app.WaitForAssertion(() => app.FindAll("div").Last(d => d.TextContent.Trim().StartsWith("Add Carrier")).Click(), Wait);
+        Click(app, () => app.FindAll("div").Last(d => d.TextContent.Trim().StartsWith("Add Carrier")));
         app.WaitForAssertion(() => app.Find(".k-window form").Submit(), Wait);
         app.WaitForAssertion(() => Assert.Contains("Carrier name is required.", app.Markup), Wait);
         app.WaitForAssertion(() => app.Find(".k-window input").Input("Zenith Life"), Wait);
         app.WaitForAssertion(() => app.Find(".k-window form").Submit(), Wait);
         app.WaitForAssertion(() => Assert.Contains(Data("commissionCarriers"), c => Store.Text(c, "name") == "Zenith Life"), Wait);
-        app.FindAll(".carrierTile").First(t => t.TextContent.Contains("Lumen Life")).QuerySelector("svg")!.ParentElement!.Click();
-        app.WaitForAssertion(() => Button(app, "Delete").Click(), Wait);
+        Click(app, () => app.FindAll(".carrierTile").First(t => t.TextContent.Contains("Lumen Life")).QuerySelector("svg")!.ParentElement!);
+        Click(app, () => Button(app, "Delete"));
         app.WaitForAssertion(() => Assert.DoesNotContain(Data("commissionCarriers"), c => Store.Text(c, "name") == "Lumen Life"), Wait);
     }
 }
@@ -170,8 +180,8 @@ public class GarvolinUserManagementTests() : AdminTest([("Tenant", "garvolin")])
     public void Adds_edits_and_resets_the_mfa_of_users()
     {
         var app = OpenAndWait("/users/user-management", "Julian");
-        Button(app, "Add User").Click();
-        app.Find("#firstNameTextBox").Input("Iris");
+        Click(app, () => Button(app, "Add User"));
+        app.WaitForAssertion(() => app.Find("#firstNameTextBox").Input("Iris"), Wait);
         app.Find("#lastNameTextBox").Input("Park");
         app.Find("#emailTextBox").Input("iris.park@garvolin.example");
         Select(app, "#addUserRoleDropDown", 0, "IAS Advisor");
@@ -179,14 +189,14 @@ public class GarvolinUserManagementTests() : AdminTest([("Tenant", "garvolin")])
         app.Find("#userModalEditForm").Submit();
         app.WaitForAssertion(() => Assert.Contains("IAS Advisor", Row(app, "Iris").TextContent), Wait);
 
-        Row(app, "Amara").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")).Click();
+        Click(app, () => Row(app, "Amara").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")));
         app.WaitForAssertion(() => app.Find(".k-window textarea").Input("AN2,AN3"), Wait);
         app.FindAll("#userModalEditForm").Last().Submit();
         app.WaitForAssertion(() => Assert.Contains("AN3", Data("garvolinUsers").First(u => Store.Text(u, "firstName") == "Amara").ToJsonString()), Wait);
 
-        Row(app, "Julian").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")).Click();
-        app.WaitForAssertion(() => Button(app, "Reset MFA").Click(), Wait);
-        app.WaitForAssertion(() => app.FindAll("button").Last(b => b.TextContent.Trim() is "OK" or "Yes").Click(), Wait);
+        Click(app, () => Row(app, "Julian").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")));
+        Click(app, () => Button(app, "Reset MFA"));
+        Click(app, () => app.FindAll("button").Last(b => b.TextContent.Trim() is "OK" or "Yes"));
         app.WaitForAssertion(() => Assert.Equal("false", Store.Text(Data("garvolinUsers").First(u => Store.Text(u, "firstName") == "Julian"), "twoFactorEnabled")), Wait);
     }
 }
@@ -201,7 +211,7 @@ public class InternalAdministrationTests() : AdminTest([("Tenant", "internal")])
         app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("tbody tr").Count), Wait);
         Select(app, "thead select", 2, "No");
         app.WaitForAssertion(() => Assert.Equal(2, app.FindAll("tbody tr").Count), Wait);
-        app.Find("tbody tr span[style*=pointer]").Click();
+        Click(app, () => app.Find("tbody tr span[style*=pointer]"));
         app.WaitForAssertion(() => Assert.Contains("ContactId:", app.Markup), Wait);
         Assert.Contains("data:", app.FindAll("a").First(a => a.TextContent.Contains("Export to Excel")).GetAttribute("href"));
     }

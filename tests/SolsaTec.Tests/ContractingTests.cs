@@ -178,7 +178,8 @@ public class ContractingTests : PageTest
     }
 }
 
-public class ContractingWithoutPermissionTests() : PageTest(("FeatureFlags:CT-65-Contracting-Menu", "false"))
+public class ContractingWithoutPermissionTests() : PageTest(("FeatureFlags:CT-65-Contracting-Menu", "false"),
+    WithoutPermission("AgentSearchViewAllContracts"))
 {
     [Fact]
     public async Task Content_stays_hidden_and_flag_off_gives_not_found()

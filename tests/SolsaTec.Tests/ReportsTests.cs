@@ -172,7 +172,9 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
     }
 }
 
-public class ReportsPermissionTests() : ReportPageTest(With("ViewPendingByWholesalerAndSubshop_LIReports"))
+public class ReportsPermissionTests() : ReportPageTest([.. With("ViewPendingByWholesalerAndSubshop_LIReports"),
+    WithoutPermission("ViewPending_ViewAllBrokerage_LIReports"), WithoutPermission("ViewPending_ViewAllBrokerage_FPReports"),
+    WithoutPermission("ViewReportWholesalerAnnuity")])
 {
     [Fact]
     public void A_subshop_sees_its_downline_cases_and_no_other_line_of_business()

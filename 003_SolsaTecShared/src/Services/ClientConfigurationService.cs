@@ -19,6 +19,7 @@ namespace SolsaTec.Shared.Services
         public async Task LoadConfig()
         {
             ClientConfiguration = await _http.GetFromJsonAsync<ClientConfigurationViewModel>("ClientConfiguration");
+            Helpers.TenantTypeHelper.Register(ClientConfiguration);
         }
     }
 }

@@ -93,6 +93,19 @@ namespace Telerik.Blazor.Components
 
         bool Paged => Pageable && ScrollMode != GridScrollMode.Virtual && PageSize > 0;
 
+        // Like Telerik's grid, an ObservableCollection given as Data redraws the grid when items are added or removed.
+        System.Collections.Specialized.INotifyCollectionChanged _observed;
+
+        protected override void OnParametersSet()
+        {
+            if (ReferenceEquals(_observed, Data)) return;
+            if (_observed != null) _observed.CollectionChanged -= Redraw;
+            _observed = Data as System.Collections.Specialized.INotifyCollectionChanged;
+            if (_observed != null) _observed.CollectionChanged += Redraw;
+        }
+
+        void Redraw(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => InvokeAsync(StateHasChanged);
+
         protected override async Task OnInitializedAsync()
         {
             var args = new GridStateEventArgs<TItem> { GridState = GetState() };

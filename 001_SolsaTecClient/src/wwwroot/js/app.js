@@ -75,8 +75,8 @@
             window.open(url, '_blank');
         },
         getBlobUrl: blobUrl,
-        revokeObjectUrls: function (urls) {
-            (urls || []).forEach(url => URL.revokeObjectURL(url));
+        revokeObjectUrls: function (...urls) {
+            urls.flat().forEach(url => URL.revokeObjectURL(url));
         }
     };
 
