@@ -225,7 +225,7 @@ public static class Garvolin
             var title = Store.Text(document, "text");
             var name = Regex.Replace(title, "[^a-zA-Z0-9]", "") + "." + Store.Text(document, "icon").ToLowerInvariant();
             var pdf = name.EndsWith(".pdf");
-            var body = pdf ? Pdf(title, Store.Text(document, "description")) : Encoding.UTF8.GetBytes($"{title}\n\n{Store.Text(document, "description")}\n");
+            var body = pdf ? Content.Pdf(title, Store.Text(document, "description")) : Encoding.UTF8.GetBytes($"{title}\n\n{Store.Text(document, "description")}\n");
             return Results.File(body, pdf ? "application/pdf" : "application/octet-stream", (bool)claims["download"] ? name : null);
         });
     }
@@ -286,31 +286,6 @@ public static class Garvolin
             enrollment["otpVerified"] = true;
             return null;
         }
-    }
-
-    /// <summary>A one-page PDF showing the title and the description.</summary>
-    private static byte[] Pdf(string title, string description)
-    {
-        static string Esc(string text) => Regex.Replace(text ?? "", @"[()\\]", @"\$0");
-        var content = $"BT /F1 20 Tf 72 720 Td ({Esc(title)}) Tj 0 -32 Td /F1 12 Tf ({Esc(description)}) Tj ET";
-        string[] objects =
-        [
-            "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
-            $"<< /Length {content.Length} >>\nstream\n{content}\nendstream", "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-        ];
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var offsets = new List<int>();
-        for (var i = 0; i < objects.Length; i++)
-        {
-            offsets.Add(pdf.Length);
-            pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
-        }
-        var xref = pdf.Length;
-        pdf.Append($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
-        foreach (var offset in offsets) pdf.Append($"{offset:D10} 00000 n \n");
-        pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
-        return Encoding.ASCII.GetBytes(pdf.ToString());
     }
 
     /// <summary>The next opening or closing of the market (UTC) and whether it is open now. Weekends are closed.</summary>
