@@ -182,16 +182,16 @@ public class GarvolinUserManagementTests() : AdminTest([("Tenant", "garvolin")])
         var app = OpenAndWait("/users/user-management", "Julian");
         Click(app, () => Button(app, "Add User"));
         app.WaitForAssertion(() => app.Find("#firstNameTextBox").Input("Iris"), Wait);
-        app.Find("#lastNameTextBox").Input("Park");
-        app.Find("#emailTextBox").Input("iris.park@garvolin.example");
+        app.WaitForAssertion(() => app.Find("#lastNameTextBox").Input("Park"), Wait);
+        app.WaitForAssertion(() => app.Find("#emailTextBox").Input("iris.park@garvolin.example"), Wait);
         Select(app, "#addUserRoleDropDown", 0, "IAS Advisor");
-        app.Find("#SCHWABTextBox").Input("ipark.schwab");
-        app.Find("#userModalEditForm").Submit();
+        app.WaitForAssertion(() => app.Find("#SCHWABTextBox").Input("ipark.schwab"), Wait);
+        app.WaitForAssertion(() => app.Find("#userModalEditForm").Submit(), Wait);
         app.WaitForAssertion(() => Assert.Contains("IAS Advisor", Row(app, "Iris").TextContent), Wait);
 
         Click(app, () => Row(app, "Amara").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")));
         app.WaitForAssertion(() => app.Find(".k-window textarea").Input("AN2,AN3"), Wait);
-        app.FindAll("#userModalEditForm").Last().Submit();
+        app.WaitForAssertion(() => app.FindAll("#userModalEditForm").Last().Submit(), Wait);
         app.WaitForAssertion(() => Assert.Contains("AN3", Data("garvolinUsers").First(u => Store.Text(u, "firstName") == "Amara").ToJsonString()), Wait);
 
         Click(app, () => Row(app, "Julian").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")));

@@ -68,8 +68,8 @@ public class ShellTests : PageTest
     {
         var app = Open("/dev/token");
         app.WaitForAssertion(() => Assert.Contains("Debug Claims", app.Markup), Wait);
-        app.FindAll("button").First(b => b.TextContent.Contains("Copy")).Click();
-        JSInterop.VerifyInvoke("clipboardCopy.copyText");
+        app.WaitForAssertion(() => app.FindAll("button").First(b => b.TextContent.Contains("Copy")).Click(), Wait);
+        app.WaitForAssertion(() => Assert.False(string.IsNullOrEmpty(JSInterop.VerifyInvoke("clipboardCopy.copyText").Arguments[0]?.ToString())), Wait);
     }
 
     [Fact]

@@ -50,6 +50,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
 
+// Each test class hosts its own server and renders the whole program: run them one at a time, so that no test's waits
+// depend on how busy the others keep the machine.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SolsaTec.Tests;
 
 public class StandInServer : WebApplicationFactory<global::Program>
