@@ -35,9 +35,9 @@ public class ContractingTests : PageTest
         Assert.Contains("All Active (21)", app.Markup);
         Click(app, "button", "All Active");
         app.WaitForAssertion(() => Assert.Equal(20, app.FindAll("tr.bb-grid-row").Count), Wait);
-        app.Find("input").Input("Tomas");
+        app.WaitForAssertion(() => app.Find("input").Input("Tomas"), Wait);
         OnlyTomas(app);
-        app.FindAll("tr.bb-grid-row")[0].Click();
+        app.WaitForAssertion(() => app.FindAll("tr.bb-grid-row")[0].Click(), Wait);
         app.WaitForAssertion(() => Assert.Contains("contract-status-details", Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>().Uri), Wait);
         var saved = JSInterop.Invocations["localStorage.setItem"].Last().Arguments[1]!.ToString();
         Assert.Contains("\"Search\":\"Tomas\"", saved.Replace(" ", ""), StringComparison.OrdinalIgnoreCase);
