@@ -1,5 +1,3 @@
-using System.ComponentModel.DataAnnotations;
-using System.Reflection;
 using SolsaTec.Shared.Enums;
 
 namespace SolsaTec.Shared.Services
@@ -21,7 +19,7 @@ namespace SolsaTec.Shared.Services
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);
             var role = Enum.GetValues<WholesalerRole>().Cast<WholesalerRole?>().FirstOrDefault(r => names.Contains(r.ToString()));
 
-            return role is null ? null : typeof(WholesalerRole).GetField(role.ToString()).GetCustomAttribute<DisplayAttribute>()?.Name ?? role.ToString();
+            return role?.GetDisplayName();
         }
     }
 }
