@@ -36,7 +36,7 @@ public class ContentTests : PageTest
     {
         var app = OpenAndWait("/", "Submitted Analytics");
         Click(app, ".nav-link", "Submitted Analytics");
-        app.FindComponents<SolsaTec.Client.Shared.Analytics.ReportCategory>().First(c => c.Instance.CategoryName == "Income Statements").Find("a").Click();
+        app.WaitForAssertion(() => app.FindComponents<SolsaTec.Client.Shared.Analytics.ReportCategory>().First(c => c.Instance.CategoryName == "Income Statements").Find("a").Click(), Wait);
         app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.GetAttribute("href") == "analytics/income-statements/agent-income-statement/44"), Wait);
         Assert.DoesNotContain("Demo Reports", app.Markup); // a demo site's category
 
