@@ -193,6 +193,7 @@ public class GarvolinUserManagementTests() : AdminTest([("Tenant", "garvolin")])
         app.WaitForAssertion(() => app.Find(".k-window textarea").Input("AN2,AN3"), Wait);
         app.WaitForAssertion(() => app.FindAll("#userModalEditForm").Last().Submit(), Wait);
         app.WaitForAssertion(() => Assert.Contains("AN3", Data("garvolinUsers").First(u => Store.Text(u, "firstName") == "Amara").ToJsonString()), Wait);
+        app.WaitForAssertion(() => Assert.Empty(app.FindAll(".k-window")), Wait); // the saved user's window closes before the next opens
 
         Click(app, () => Row(app, "Julian").QuerySelectorAll("button").First(b => b.TextContent.Contains("Edit")));
         Click(app, () => Button(app, "Reset MFA"));

@@ -41,8 +41,9 @@ public class ContentTests : PageTest
         Assert.DoesNotContain("Demo Reports", app.Markup); // a demo site's category
 
         Services.GetRequiredService<NavigationManager>().NavigateTo("analytics/income-statements/agent-income-statement/44"); // the link's address
-        app.WaitForAssertion(() => Assert.Equal("19f34f6b-5154-53e7-b43c-e28e7796b954", LastJs("PowerBIFunctions.showReport", 1)), Wait);
-        Assert.Equal("Master", LastJs("PowerBIFunctions.showReport", 3));
+        // the dashboard's own report may still be on its way, so the report is looked for among the calls
+        app.WaitForAssertion(() => Assert.Equal("Master", JSInterop.Invocations["PowerBIFunctions.showReport"]
+            .Single(i => i.Arguments[1]?.ToString() == "19f34f6b-5154-53e7-b43c-e28e7796b954").Arguments[3]), Wait);
     }
 
     [Fact]

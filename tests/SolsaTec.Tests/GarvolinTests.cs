@@ -90,17 +90,17 @@ public class GarvolinTests : PageTest
     public void Portfolio_builder_opens_an_account_and_a_request_creates_a_ticket_once_details_are_given()
     {
         var app = OpenAndWait("/RetirementAlly/PortfolioBuilder", "Income Planning Illustration");
-        Click(app, "button", "Open New Account");
-        app.WaitForAssertion(() => Assert.Equal("/sso-landing/docupace", FormPostedTo()), Wait);
-
         Click(app, "button", "Service Request");
-        app.WaitForAssertion(() => Assert.Contains("Describe what you need.", app.Markup), Wait);
+        // the popup reloads on every parameter set; the client list is the last thing it loads
+        app.WaitForAssertion(() => Assert.Contains("Samuel Lee", app.Find("#Client").InnerHtml), Wait);
         Click(app, "button", "Create Request");
         app.WaitForAssertion(() => Assert.Contains("Request details are required.", app.Markup), Wait);
         app.Find("#detailsTextArea").Input("Rebalance the Lee accounts.");
         app.Find("#Client").Change("2"); // Samuel Lee
         Click(app, "button", "Create Request");
         app.WaitForAssertion(() => Assert.Contains("Service Request 40213 Successfully Added.", app.Markup), Wait);
+        Click(app, "button", "Open New Account");
+        app.WaitForAssertion(() => Assert.Equal("/sso-landing/docupace", FormPostedTo()), Wait);
 
         app = OpenAndWait("/bifsworkflow", "40213");
         Assert.Contains("General Service Request", app.Markup);
