@@ -20,8 +20,9 @@ public class GarvolinTests : PageTest
         return app;
     }
 
+    // Retried: a page still loading may render the element anew between finding and clicking it.
     private static void Click(IRenderedComponent<App> app, string selector, string text) =>
-        app.FindAll(selector).First(e => e.TextContent.Trim() == text).Click();
+        app.WaitForAssertion(() => app.FindAll(selector).First(e => e.TextContent.Trim() == text).Click(), Wait);
 
     private string FormPostedTo() =>
         JSInterop.Invocations["garvolinSso.submitForm"].Last().Arguments[1]?.ToString();
