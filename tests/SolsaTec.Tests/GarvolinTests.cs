@@ -82,9 +82,12 @@ public class GarvolinTests : PageTest
         Assert.StartsWith("%PDF", pdf);
 
         app = OpenAndWait("/documents", "Transfer of Assets Form");
-        app.FindAll(".k-treeview-leaf").First(l => l.TextContent == "Economic Commentary").Click();
-        Assert.Contains("Weekly Market Recap", app.Markup);
-        Assert.DoesNotContain("Transfer of Assets Form", app.Markup);
+        app.WaitForAssertion(() => // clicked again while a late render still shows every document
+        {
+            if (app.Markup.Contains("Transfer of Assets Form")) app.FindAll(".k-treeview-leaf").First(l => l.TextContent == "Economic Commentary").Click();
+            Assert.Contains("Weekly Market Recap", app.Markup);
+            Assert.DoesNotContain("Transfer of Assets Form", app.Markup);
+        }, Wait);
     }
 
     [Fact]

@@ -30,10 +30,10 @@ namespace SolsaTec.Shared.Components.General
         private bool? _flagIsOn;
         private string _checkedFlag;
 
-        /// <summary>Checks the flag once per flag name, so the host re-rendering on the callback does not check again.</summary>
+        /// <summary>Checks the flag once per flag name, so the host re-rendering (while the check runs, or on the callback) does not check again.</summary>
         protected override async Task OnParametersSetAsync()
         {
-            if (_checkedFlag == RequiredFlag && _flagIsOn != null) return;
+            if (_checkedFlag == RequiredFlag) return;
             _checkedFlag = RequiredFlag;
             _flagIsOn = await FeatureFlagService.IsEnabledAsync(RequiredFlag);
             await OnFeatureFlagInitialized.InvokeAsync(_flagIsOn.Value);
