@@ -2,8 +2,6 @@ using System.ComponentModel.DataAnnotations;
 
 namespace SolsaTec.Shared
 {
-    // Each other name follows the member it stands for, so the values stay in ascending order and ToString()
-    // gives the upper-case name (the SSO type string of the gateway) on every runtime.
     public enum BIFSSSOType
     {
         [Display(Name = "Schwab")]
@@ -36,6 +34,7 @@ namespace SolsaTec.Shared
         WOVE,
         Wove = WOVE,
         Woven = WOVE,
-        DiscountCommissions
+        DiscountCommissions,
+        VEO
     }
 }

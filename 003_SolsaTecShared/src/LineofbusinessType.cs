@@ -4,7 +4,6 @@ namespace SolsaTec.Shared
     {
         Annuity = 1,
         Life = 2,
-        // Other names the report pages use for the same two lines of business.
         FinancialProducts = Annuity,
         LifeSales = Annuity,
         AnnuityLOB = Annuity,

@@ -13,7 +13,7 @@ public static class ClientApi
 {
     public static void MapClientApi(this WebApplication app)
     {
-        app.MapGet("/ClientConfiguration", (IConfiguration config) =>
+        app.MapGet("/ClientConfiguration", (HttpRequest request, IConfiguration config) =>
         {
             var t = config.Tenant();
             return Results.Json(new
@@ -21,7 +21,7 @@ public static class ClientApi
                 t.Id, t.WholesalerId, t.WholesalerName,
                 siteType = Settings.EnumValue("SolsaTec.Shared.Enums.WholesalerSiteTypes", t.SiteType),
                 logoUrl = t.LogoUrl ?? "/ClientConfiguration/Logo",
-                t.AccentColor, t.FirelightUrl, t.FirelightLinkText, t.FirelightPrefix, t.FirelightBrandingId,
+                t.AccentColor, firelightUrl = SsoLanding.Outside(request, config, t.FirelightUrl), t.FirelightLinkText, t.FirelightPrefix, t.FirelightBrandingId,
                 settings = t.Settings.Select(s => new
                 {
                     type = Settings.EnumValue("SolsaTec.Data.ClientSettingType", s.Type),
@@ -54,9 +54,10 @@ public static class ClientApi
                 + $"<text x=\"12\" y=\"16\" text-anchor=\"middle\" font-family=\"sans-serif\" font-size=\"10\" fill=\"#fff\">{WebUtility.HtmlEncode(initials)}</text></svg>", "image/svg+xml");
         });
 
-        app.MapGet("/api/FeatureFlagConfiguration", (IConfiguration config) =>
+        app.MapGet("/api/FeatureFlagConfiguration", (HttpRequest request, IConfiguration config) =>
             Results.Json(config.GetSection("ClientSettings").AsEnumerable(makePathsRelative: true)
-                .Where(kv => kv.Value != null).OrderBy(kv => kv.Key).Select(kv => new { key = kv.Key, value = kv.Value })));
+                .Where(kv => kv.Value != null).OrderBy(kv => kv.Key)
+                .Select(kv => new { key = kv.Key, value = SsoLanding.Outside(request, config, kv.Value) })));
 
         app.MapGet("/api/featureflagconfiguration/all", (IConfiguration config) =>
         {

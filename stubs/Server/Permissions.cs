@@ -38,8 +38,7 @@ public static class Permissions
             {
                 var user = config.User();
                 var roles = Same(tenantId, config.Tenant().WholesalerId) && Same(userId, user.Sub) ? Roles(store, user) : [];
-                var (items, total) = Store.Query(roles, context.Request.Query);
-                return Results.Json(new { items, total });
+                return Results.Json(new { items = roles, total = roles.Count });
             });
     }
 

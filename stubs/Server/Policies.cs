@@ -123,7 +123,7 @@ public static class Policies
                     "NotApproved" => status == "PendingApproval",
                     _ => status != "Void",
                 });
-            return Results.Json(Store.Query(items, Without(c.Request.Query, "startDate", "endDate", "dateFilterType", "paymentFilterType")).Items);
+            return Results.Json(items);
         });
         app.MapGet(commissions + "/Carriers", () => Results.Json(store.Array("commissionCarriers").OrderBy(x => Store.Text(x, "name"))));
         app.MapPost(commissions + "/Carriers", (HttpContext c, JsonObject body) =>
@@ -166,7 +166,7 @@ public static class Policies
             .Where(x => Store.Text(x, "status") == status && Store.Text(x, "lineOfBusiness") == lob)
             .Where(x => status == "pending" || DateTime.TryParse(Store.Text(x, "inForceDate"), CultureInfo.InvariantCulture, out var d)
                 && d.Date >= start.Value.Date && d.Date <= end.Value.Date);
-        return Results.Json(Store.Query(items, Without(q, "startDate", "endDate")).Items);
+        return Results.Json(items);
     }
 
     /// <summary>Contracts of the scope (the contracting stand-in fills "pendingContracts"): in progress, or active.</summary>
@@ -177,7 +177,7 @@ public static class Policies
         var items = InScope(config, store.Array("pendingContracts"), wid, tier, cid)
             .Where(x => Store.Text(x, "contractStatus") is var status && (kind == "active" ? status == "Active"
                 : status is not ("Active" or "Inactive" or "Withdrawn" or "Declined" or "Terminated")));
-        return Results.Json(Store.Query(items, c.Request.Query).Items);
+        return Results.Json(items);
     }
 
     /// <summary>All of the served wholesaler, a subshop's own and downline items (subshopContactId), or one agent's.</summary>
@@ -201,9 +201,6 @@ public static class Policies
     {
         lock (store.Lock) return store.Array("caseAttachments").Where(a => Same(Store.Text(a, "caseId"), caseId.ToString())).ToList();
     }
-
-    private static QueryCollection Without(IQueryCollection query, params string[] names) =>
-        new(query.Where(q => !names.Contains(q.Key, StringComparer.OrdinalIgnoreCase)).ToDictionary(q => q.Key, q => q.Value));
 
     /// <summary>Moves every date ("yyyy-MM-ddT...") of those arrays by that many days.</summary>
     private static void MoveDates(Store store, int days, params string[] names)

@@ -1,6 +1,5 @@
 // The data of the stand-in back ends: every Data/*.json file, read into memory at start and named by its file name
-// ("Data/contacts.json" is store["contacts"]). Writes change the memory only. Query() filters, sorts and pages an array
-// by the request's query string.
+// ("Data/contacts.json" is store["contacts"]). Writes change the memory only.
 using System.Text.Json.Nodes;
 
 namespace SolsaTec.StandIn;
@@ -35,39 +34,4 @@ public class Store
     public static string Text(JsonNode node, string property) =>
         node is JsonObject o && o.FirstOrDefault(p => p.Key.Equals(property, StringComparison.OrdinalIgnoreCase)).Value is { } v
             ? (v is JsonValue ? v.ToString() : v.ToJsonString()) : null;
-
-    private static readonly string[] Paging = ["sort", "orderBy", "desc", "skip", "take", "offset", "limit", "page", "pageSize", "search"];
-
-    /// <summary>
-    /// Items whose properties equal the query's other parameters (case-insensitive; "search" looks in every property),
-    /// sorted by sort/orderBy (a leading "-" or desc=true turns it round), then paged by skip/take, offset/limit or
-    /// page/pageSize. Total is the count before paging.
-    /// </summary>
-    public static (List<JsonNode> Items, int Total) Query(IEnumerable<JsonNode> items, IQueryCollection query)
-    {
-        var list = items.Where(item => query.Where(q => !Paging.Contains(q.Key, StringComparer.OrdinalIgnoreCase))
-                .All(q => Text(item, q.Key) is not { } value || string.Equals(value, q.Value, StringComparison.OrdinalIgnoreCase)))
-            .Where(item => string.IsNullOrEmpty(query["search"])
-                || item.ToJsonString().Contains(query["search"].ToString(), StringComparison.OrdinalIgnoreCase)).ToList();
-        var sort = query["sort"].FirstOrDefault() ?? query["orderBy"].FirstOrDefault();
-        if (!string.IsNullOrEmpty(sort))
-        {
-            var desc = sort.StartsWith('-') || query["desc"] == "true";
-            var key = sort.TrimStart('-', '+');
-            list.Sort((a, b) => Compare(a, b, key) * (desc ? -1 : 1));
-        }
-        var total = list.Count;
-        int Int(string name, int fallback) => int.TryParse(query[name], out var n) ? n : fallback;
-        var size = Int("take", Int("limit", Int("pageSize", total)));
-        var skip = Int("skip", Int("offset", (Int("page", 1) - 1) * size));
-        return (list.Skip(Math.Max(skip, 0)).Take(Math.Max(size, 0)).ToList(), total);
-    }
-
-    private static int Compare(JsonNode a, JsonNode b, string key)
-    {
-        string x = Text(a, key), y = Text(b, key);
-        return decimal.TryParse(x, out var m) && decimal.TryParse(y, out var n) ? m.CompareTo(n)
-            : DateTime.TryParse(x, out var d) && DateTime.TryParse(y, out var e) ? d.CompareTo(e)
-            : string.Compare(x, y, StringComparison.OrdinalIgnoreCase);
-    }
 }

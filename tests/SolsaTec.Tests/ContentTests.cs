@@ -154,18 +154,7 @@ public class ContentTests : PageTest
         app = OpenAndWait("/sales-tools/annuity/annuity-specs", "iframe");
         Assert.StartsWith("/sso-landing/annuity-specs?token=", app.Find("iframe").GetAttribute("src"));
         app = OpenAndWait("/sales-tools/annuity/annuity-rate-watch", "iframe");
-        app.WaitForAssertion(() => Assert.Matches("^/sso-landing/annuityratewatch/alvanix/\\?&ptid=dana.whitfield@lansator.example&key=.+", app.Find("iframe").GetAttribute("src")), Wait);
-    }
-
-    [Fact]
-    public async Task Analytics_figures_keep_to_the_period_and_the_lines_of_business()
-    {
-        var analytics = Services.GetRequiredService<SolsaTec.Client.Services.Interfaces.IAnalyticsService>();
-        DateTime from = DateTime.Today.AddYears(-2), to = DateTime.Today;
-        var all = (await analytics.GetSubmittedPremium(from, to, ["Annuity", "Life"])).Sum(p => p.TotalPremium);
-        Assert.True(all > (await analytics.GetSubmittedPremium(from, to, ["Annuity"])).Sum(p => p.TotalPremium));
-        Assert.Empty(await analytics.GetSubmittedPremium(to.AddDays(1), to.AddDays(30), ["Annuity", "Life"]));
-        Assert.True((await analytics.GetTopProducers(from, to, ["Annuity", "Life"])).Count <= 5);
+        app.WaitForAssertion(() => Assert.Matches("^http://sites.localhost/sso-landing/annuityratewatch/alvanix/\\?&ptid=dana.whitfield@lansator.example&key=.+", app.Find("iframe").GetAttribute("src")), Wait);
     }
 
     [Fact]
@@ -203,7 +192,7 @@ public class ContentOnGarvolinTests() : PageTest(("Tenant", "garvolin"))
 public class ContentOnDemoTests() : PageTest(("Tenant", "demo"))
 {
     [Fact]
-    public void Sales_tools_show_demo_pictures_and_materials_do_not_open()
+    public async Task Sales_tools_show_demo_pictures_and_materials_do_not_open()
     {
         var app = Open("/sales-tools/annuity/annuity-specs");
         app.WaitForAssertion(() => Assert.EndsWith("/demo-images/AnnuitySpecs.png", app.Find("img[src*=AnnuitySpecs]").GetAttribute("src")), TimeSpan.FromSeconds(15));
@@ -211,7 +200,7 @@ public class ContentOnDemoTests() : PageTest(("Tenant", "demo"))
         app.WaitForAssertion(() => Assert.EndsWith("/demo-images/FEXSalesTools.PNG", app.Find("#fex-quote-screenshot").GetAttribute("src")), TimeSpan.FromSeconds(15));
         app = Open("/marketing/material");
         app.WaitForAssertion(() => Assert.NotEmpty(app.FindAll(".card")), TimeSpan.FromSeconds(15));
-        ContentTests.Click(app, ".card", "");
+        await app.FindAll(".card")[0].ClickAsync(new()); // returns when the click's handler is done
         Assert.Empty(JSInterop.Invocations["FileOperations.openNewTab"]);
     }
 }

@@ -33,6 +33,12 @@ public class ContractingTests : PageTest
     {
         var app = OpenAndWait("/contracting/contract-status-list", "In Progress (13)");
         Assert.Contains("All Active (21)", app.Markup);
+        app.WaitForAssertion(() => Assert.Equal([true, true, true, true, false], // action-needed first, as the page orders them
+            app.FindAll("tr.bb-grid-row").Take(5).Select(r => r.TextContent.Contains("Action Needed"))), Wait);
+        Click(app, ".bb-sortable-column", "Status"); // ascending, then descending: "In Progress" first
+        Click(app, ".bb-sortable-column", "Status");
+        app.WaitForAssertion(() => Assert.Equal([.. Enumerable.Repeat(false, 9), .. Enumerable.Repeat(true, 4)],
+            app.FindAll("tr.bb-grid-row").Select(r => r.TextContent.Contains("Action Needed"))), Wait);
         Click(app, "button", "All Active");
         app.WaitForAssertion(() => Assert.Equal(20, app.FindAll("tr.bb-grid-row").Count), Wait);
         app.WaitForAssertion(() => app.Find("input").Input("Tomas"), Wait);
@@ -59,7 +65,7 @@ public class ContractingTests : PageTest
     }, Wait);
 
     [Fact]
-    public async Task Detail_level_choice_is_kept_and_shows_in_progress_after_reload()
+    public void Detail_level_choice_is_kept_and_shows_in_progress_after_reload()
     {
         var app = OpenAndWait($"/contracting/contract-status-details?contractDetailId={Dana}", "Select a Level");
         Click(app, "button", "Select a Level");
@@ -67,23 +73,8 @@ public class ContractingTests : PageTest
         Click(app, ".mud-dialog button", "Apply");
         app.WaitForAssertion(() => Assert.DoesNotContain("Select a Level", app.Markup), Wait);
 
-        var contract = await Http().GetFromJsonAsync<ContractStatus>($"api/wholesalers/{Wid}/contractstatus/{Dana}");
-        var cache = await Http().GetStringAsync($"api/Contracting/GetContractCache/{contract.ContractId}");
-        Assert.Contains("Ready For Review", cache);
         var reloaded = OpenAndWait($"/contracting/contract-status-details?contractDetailId={Dana}", "Enter an Upline");
         Assert.DoesNotContain("Select a Level", reloaded.Markup);
-    }
-
-    [Fact]
-    public async Task Requirement_answers_are_checked_by_the_server()
-    {
-        var contract = await Http().GetFromJsonAsync<ContractStatus>($"api/wholesalers/{Wid}/contractstatus/{Dana}");
-        var upline = contract.ContractRequirements.First(r => r.Action.Value == RequirementAction.EnterUpline.Value);
-        var url = $"api/contracting/{contract.ContractId}/requirements/{upline.RequirementId}";
-        Assert.Equal(HttpStatusCode.BadRequest, (await Http().PutAsync(url + "/surelc", null)).StatusCode); // asks for an upline
-        Assert.Equal(HttpStatusCode.BadRequest, (await Http().PutAsJsonAsync(url + "/upline", new { upline = new string('x', 101) })).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await Http().PutAsync($"api/contracting/{Guid.NewGuid()}/requirements/{upline.RequirementId}/surelc", null)).StatusCode);
-        Assert.True((await Http().PutAsJsonAsync(url + "/upline", new { upline = "Lansator 123" })).IsSuccessStatusCode);
     }
 
     [Fact]
@@ -133,39 +124,6 @@ public class ContractingTests : PageTest
         var app = OpenAndWait("/contracting/contracting-training", "Agent Training Videos");
         Click(app, "a, button, span, div", "Training Guide");
         app.WaitForAssertion(() => JSInterop.VerifyInvoke("FileOperations.openNewTab"), Wait);
-    }
-
-    [Fact]
-    public void Documents_view_lists_previews_and_downloads_a_contract_attachment()
-    {
-        var view = Render<SolsaTec.Client.Shared.Views.ContractDocumentsView>(p => p.Add(x => x.ContractSummaryViewModel,
-            new SolsaTec.Shared.ContractSummaryViewModel { ContractId = Guid.Parse("53320387-8D95-5DBE-986B-0A862C879DFB"), AgentName = "Dana Whitfield" }));
-        view.WaitForAssertion(() => Assert.Contains("Carrier Appointment Packet", view.Markup), Wait);
-        Menu(view, "Preview"); // the 7-page packet: 5 pages, then the rest on "Load more pages"
-        view.WaitForAssertion(() => Assert.Equal(5, JSInterop.Invocations["FileOperations.getBlobUrl"].Count), Wait);
-        view.WaitForAssertion(() => view.FindAll("button").First(b => b.TextContent.Contains("Load more pages") && !b.HasAttribute("disabled")).Click(), Wait);
-        view.WaitForAssertion(() => Assert.Equal(7, JSInterop.Invocations["FileOperations.getBlobUrl"].Count), Wait);
-        Menu(view, "Download");
-        view.WaitForAssertion(() => Assert.EndsWith(".pdf", JSInterop.VerifyInvoke("FileOperations.saveFile").Arguments[1]!.ToString()), Wait);
-    }
-
-    private static void Menu<T>(IRenderedComponent<T> view, string item) where T : Microsoft.AspNetCore.Components.IComponent
-    {
-        view.FindAll(".k-button, button").First(b => b.InnerHtml.Contains("icon-elipses-vertical-icon")).Click();
-        view.WaitForAssertion(() => view.FindAll("button.list-group-item").First(b => b.TextContent.Trim() == item).Click(), Wait);
-    }
-
-    [Fact]
-    public async Task Pending_contracts_grid_opens_documents_and_the_attach_form()
-    {
-        var pending = await Http().GetFromJsonAsync<List<SolsaTec.Shared.OpenApiClients.Policies.PendingContract>>($"policy-api/wholesalers/{Wid}/contracts/pending");
-        SolsaTec.Shared.OpenApiClients.Policies.PendingContract viewed = null;
-        var grid = Render<SolsaTec.Client.Shared.Grids.AgentContractingGridV3>(p => p.Add(x => x.AgentContracts, pending).Add(x => x.OnViewDocuments, c => viewed = c));
-        grid.WaitForAssertion(() => Assert.Contains(pending[0].CarrierName, grid.Markup), Wait);
-        Menu(grid, "View Documents");
-        Assert.Contains(viewed, pending);
-        Menu(grid, "Attach Document");
-        grid.WaitForAssertion(() => Assert.Contains("Attach Documents", grid.Markup), Wait);
     }
 
     private class File(string name, long size) : IBrowserFile

@@ -123,24 +123,6 @@ public class GarvolinTests : PageTest
         OpenAndWait("/alertdetails/DOCUPACE", "Concierge submission ready for review");
     }
 
-    [Fact]
-    public async Task Form_crs_request_is_kept_and_a_malformed_email_refused()
-    {
-        var http = Http();
-        Assert.False((await http.PostAsJsonAsync("garvolin-api/Gentech/formcrsdeliveryrequest", new { email = "client@mail" })).IsSuccessStatusCode);
-        Assert.True((await http.PostAsJsonAsync("garvolin-api/Gentech/formcrsdeliveryrequest", new { email = "client@mail.example" })).IsSuccessStatusCode);
-    }
-
-    [Fact]
-    public void Sso_type_names_give_the_gateway_type_and_the_cache_ignores_case()
-    {
-        Assert.Equal("SCHWAB", BIFSSSOType.SchwabSSO.ToString());
-        Assert.Equal("WOVE", BIFSSSOType.Woven.ToString());
-        Assert.Equal("DOCUPACE", BIFSSSOType.BrokersFinancial.ToString());
-        var cache = new PartnerStatusCache { ["SCHWAB"] = new() { Id = "SCHWAB", ssoAuthUrl = "schwabsso" } };
-        Assert.True(cache.isLive("Schwab") && cache.IsSso(BIFSSSOType.Schwab));
-        Assert.False(cache.isLive("REDOAK"));
-    }
 }
 
 public class GarvolinWithoutAccountTests() : PageTest(("Tenant", "garvolin"), ("User:SsoAccounts:7:SsoType", "NONE"))

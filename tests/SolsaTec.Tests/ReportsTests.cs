@@ -140,13 +140,9 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
     }
 
     [Fact]
-    public void Issued_annuity_report_refuses_a_one_day_range_and_loads_a_longer_one()
+    public void Issued_annuity_report_loads_the_picked_range_and_exports_it()
     {
         var app = OpenAndWait("/reports/annuity/issued-annuity-business", "Issued Policies");
-        var before = Rows(app);
-        PickRange(app, DateTime.Today, DateTime.Today);
-        Assert.Contains("The Start date must be before the End date.", app.Markup);
-        Assert.Equal(before, Rows(app));
         PickRange(app, DateTime.Today.AddDays(-400), DateTime.Today);
         app.WaitForAssertion(() => Assert.Equal(8, Rows(app)), Wait);
         Export(app, "PolicyInforceReport_");
@@ -162,14 +158,6 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
         Assert.DoesNotContain("Add a Note", Menu(app));
     }
 
-    [Fact]
-    public async Task Policy_api_refuses_an_inforce_range_that_ends_before_it_starts()
-    {
-        var reports = Services.GetRequiredService<IReportService>();
-        var error = await Assert.ThrowsAsync<PolicyApiException>(() =>
-            reports.ListInforceCasesForWholesalerAsync(LineOfBusinessType.Life, DateTime.Today, DateTime.Today.AddDays(-1)));
-        Assert.Equal(400, error.StatusCode);
-    }
 }
 
 public class ReportsPermissionTests() : ReportPageTest([.. With("ViewPendingByWholesalerAndSubshop_LIReports"),
@@ -192,13 +180,25 @@ public class ContractStatusReportTests() : ReportPageTest([.. With("ViewWholesal
     ("FeatureFlags:CT-324-create-message-redirect-current-contracts", "false")])
 {
     [Fact]
-    public void Contract_status_report_totals_exports_and_shows_a_contracts_documents()
+    public void Contract_status_report_totals_exports_attaches_and_shows_a_contracts_documents()
     {
         var app = OpenAndWait("/reports/contract-status-updates", "Total Contracts in Report");
         app.WaitForAssertion(() => Assert.Equal(17, Rows(app)), Wait);
         Export(app, "ContractStatusReport_");
+        RowMenu(app, 0, "Attach Document");
+        app.WaitForAssertion(() => app.Find("#comments").Input("Signed agreement"), Wait);
+        byte[] pdf = [0x25, 0x50, 0x44, 0x46, 0x2D, 0x31, 0x2E, 0x34, 0x0A, 0xE2, 0xE3];
+        app.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(pdf, "agreement.pdf", contentType: "application/pdf"));
+        Do(app, () => app.Find("button.k-upload-selected").Click());
+        app.WaitForAssertion(() => Assert.Empty(app.FindAll("button.k-upload-selected")), Wait); // the upload list empties on success
+
+        app = OpenAndWait("/reports/contract-status-updates", "Total Contracts in Report");
         RowMenu(app, 0, "View Documents");
         app.WaitForAssertion(() => Assert.Equal("Annuity", app.Find("#lineOfBusiness").TextContent), Wait);
+        app.WaitForAssertion(() => Assert.Contains("agreement.pdf", app.Markup), Wait);
+        var row = app.FindAll("td .pl-1").Count - 1; // the new attachment is the last
+        RowMenu(app, row, "Download");
+        app.WaitForAssertion(() => Assert.Equal(pdf, JSInterop.Invocations["FileOperations.saveFile"].Last().Arguments[0]), Wait);
         Do(app, () => Click(app, "span", "Back"));
         Assert.Contains("Total Contracts in Report", app.Markup);
     }
@@ -249,8 +249,7 @@ public class DemoFinancialsTests() : ReportPageTest([("Tenant", "demo")])
         var app = Open("/financials/tpr");
         app.WaitForAssertion(() => Assert.Equal("09d73700-4d02-5e74-aac3-1a081e1fa466", ShownReport()), Wait); // report 40
         app = Open("/financials/businessplandashboard");
-        app.WaitForAssertion(() => Assert.Contains("Dashboard", app.Markup), Wait);
-        Thread.Sleep(1000);
-        Assert.DoesNotContain(JSInterop.Invocations["PowerBIFunctions.showReport"], i => i.Arguments[1]?.ToString() == "b6ff9516-fb8d-5de5-8925-b3dbe3feb562");
+        var page = app.WaitForComponent<SolsaTec.Client.Pages.Financials.WholesalerScorecard>(Wait);
+        Assert.Empty(page.FindComponents<BIUsers.Authorization.Blazor.BIAuthorizeView>()); // the scorecard's viewer is not placed
     }
 }

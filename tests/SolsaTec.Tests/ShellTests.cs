@@ -132,7 +132,7 @@ public class GarvolinWithoutGentechTests() : PageTest(("Tenant", "garvolin"), ("
     {
         var app = Open("/");
         app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.TextContent.Contains("Commissions")), TimeSpan.FromSeconds(15));
-        Assert.StartsWith("/sso-landing/", app.FindAll("a").First(a => a.TextContent.Contains("Commissions")).GetAttribute("href"));
+        Assert.StartsWith("http://sites.localhost/sso-landing/", app.FindAll("a").First(a => a.TextContent.Contains("Commissions")).GetAttribute("href"));
     }
 }
 

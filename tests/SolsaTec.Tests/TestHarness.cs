@@ -135,6 +135,7 @@ internal static class ProgramRegistrations
         services.AddTransient<IContractingViewService, ContractingViewService>();
         services.AddTelerikBlazor();
         services.AddMudServices();
+        services.AddTransient(typeof(Lazy<>), typeof(SolsaTec.Client.Program).GetNestedType("Lazier`1", BindingFlags.NonPublic)!);
         services.AddBlazorApplicationInsights(true, false);
         services.AddBlazoredLocalStorage();
     }
@@ -153,6 +154,7 @@ public abstract class PageTest : BunitContext
         _cookies.InnerHandler = Server.Server.CreateHandler();
         JSInterop.Mode = JSRuntimeMode.Loose;
         JSInterop.Setup<BrowserWindowDimensions>("getBrowserWindowDimensions").SetResult(new BrowserWindowDimensions { Width = 1400, Height = 1000 });
+        JSInterop.Setup<MudBlazor.Services.BrowserWindowSize>("mudResizeListener.getBrowserWindowSize").SetResult(new MudBlazor.Services.BrowserWindowSize { Width = 1400, Height = 1000 });
         Register().GetAwaiter().GetResult();
     }
 

@@ -13,7 +13,6 @@ namespace SolsaTec.Client.Models
         
         public GridRow(){}
 
-        /// <summary>A shallow copy, edited in the dialog until it is saved.</summary>
         public GridRow Clone() => (GridRow)MemberwiseClone();
 
         public GridRow(UserManagementUserDTO dto, string primaryRole)

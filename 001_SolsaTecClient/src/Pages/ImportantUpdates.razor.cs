@@ -21,7 +21,6 @@ public class ImportantUpdates : ComponentBase
             return;
         }
         
-        // The setting ImportantUpdatesUrl points the list elsewhere (e.g. at this site's server).
         var response = await Http.GetFromJsonAsync<List<CardDocument>>(
             Configuration["ImportantUpdatesUrl"] ?? "https://storage.example/public/updates/portal/updates.json");
             

@@ -8,7 +8,6 @@ namespace SolsaTec.Client.Services
     {
         public HttpClient _Http { get; }
         private readonly string _Url;
-        // The setting AnnuityRateWatchUrl points the frame elsewhere (e.g. at this site's server).
         public AnnuityRateWatchService(HttpClient http, IConfiguration configuration)
         {
             _Http = http;

@@ -1,7 +1,3 @@
-/*
- * Notes on a pending case (the "Add a Note" form of the life status report). Base address: {origin}/bb-api/Cases/Cases/AddNote.
- *   POST {base}   body {"caseId","note"}   -> success status
- */
 using System.Net.Http.Json;
 
 namespace SolsaTec.Client.Services;

@@ -1,10 +1,3 @@
-/*
- * Commission statements and commission carriers. Base address: {origin}/bb-api + ClientConfiguration:CommissionsEndpoint.
- *   GET    {base}/Statements?startDate=yyyy-MM-dd&endDate=yyyy-MM-dd&dateFilterType={name}&paymentFilterType={name}  -> CommissionStatementDTO[]
- *   GET    {base}/Carriers          -> CarrierDTO[]
- *   POST   {base}/Carriers          body {"name"}; a failure answers the reason as text
- *   DELETE {base}/Carriers/{name}
- */
 using BICommission.DTO;
 using SolsaTec.Client.Services.Interfaces;
 using System.Net.Http.Json;

@@ -1,8 +1,3 @@
-/*
- * Compliance material blobs, shaped like MarketingService. Base address: {origin}/bb-api + ClientConfiguration:ComplianceMaterialEndpoint.
- *   GET {base}/v2/Materials                  -> BlobFileInformationDTO[]
- *   GET {base}/v2/Material?blobName={name}   -> the file
- */
 using BIApiGateway.DTO;
 using SolsaTec.Client.Services.Interfaces;
 using System.Net.Http.Json;

@@ -1,7 +1,3 @@
-/*
- * CRM contacts. Base address: {origin}/bb-api/Contacts (no trailing slash).
- *   GET {base}/{contactId}   -> ContactProfileDTO
- */
 using System.Net.Http.Json;
 using SolsaTec.Shared.OpenApiClients.Contacts;
 

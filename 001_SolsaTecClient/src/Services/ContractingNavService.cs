@@ -7,13 +7,6 @@ using SolsaTec.Shared.Models.ContractingModels;
 
 namespace SolsaTec.Client.Services
 {
-    public interface IContractingNavService
-    {
-        Task NavigateToDetail(GridType grid, string search, Guid contractDetailId, int page, GridSort sort);
-
-        void NavigateToList(Guid gridId);
-    }
-
     /// <summary>
     /// Moves between the contract list and a contract, keeping the list's grid, search, page and sort in local storage.
     /// </summary>

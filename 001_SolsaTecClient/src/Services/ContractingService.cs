@@ -1,11 +1,3 @@
-/*
- * Contract requirement actions of the contracting pages. Base address: the host root ({origin}/).
- *   POST api/contracting/{contractId}/requirements/{requirementId}/comments   body ContractRequirementComment -> the stored comment
- *   PUT  api/contracting/{contractId}/requirements/{requirementId}/surelc
- *   PUT  api/contracting/{contractId}/requirements/{requirementId}/upline     body {"upline"}
- *   PUT  api/contracting/{contractId}/requirements/{requirementId}/level      body {"contractDetailId","levelId","levelName"}
- *   GET  api/contracting/documents/{FileIdType name}/{id}                     -> the file (Content-Type, Content-Disposition file name)
- */
 using System.Net.Http.Json;
 using SolsaTec.Shared.Enums.ContractingEnums;
 using SolsaTec.Shared.Models.ContractingModels;

@@ -1,13 +1,3 @@
-/*
- * GARVOLIN users of the tenant. Base address: {origin}/garvolin-api + ClientConfiguration:UserManagementEndpoint
- * + /Tenants/{WholesalerId}/ (trailing slash, so the paths below are relative to it).
- *   GET    Users                        -> UserManagementUserDTO[]
- *   GET    Users/{userId}/SSOUsernames  -> ExternalUsernameDTO[] (SSO type, username, rep codes)
- *   POST   Users                        body UserManagementUserDTO -> the created user
- *   PUT    Users/{userId}               body UserManagementUserDTO
- *   POST   Users/{userId}/ResetMfa
- *   DELETE Users/{userId}
- */
 using BrokersFinancialApiGateway.DTO;
 using System.Net.Http.Json;
 

@@ -1,7 +1,3 @@
-/*
- * Notification settings of a user. Base address: {origin}/notifications/.
- *   PUT users/{userId}/disable   turns every notification of the user off (user removed from its last tenant)
- */
 namespace SolsaTec.Client.Services;
 
 public class NotificationHttpClient : INotificationHttpClient

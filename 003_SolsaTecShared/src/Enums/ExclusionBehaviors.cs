@@ -4,7 +4,6 @@ namespace SolsaTec.Shared.Enums
     {
         Exclude = 1,
         RemoveExclusion = 2,
-        // Names the user-access dialog uses: the user is moved into (AddAccess) or out of (RemoveAccess) the excluded list.
         AddAccess = Exclude,
         RemoveAccess = RemoveExclusion,
     }

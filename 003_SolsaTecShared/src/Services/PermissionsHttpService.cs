@@ -1,8 +1,3 @@
-// Calls of the permissions API, relative to the BaseAddress ({origin}/permissions-api/); a non-success status throws
-// HttpRequestException.
-//   GET Tenants/{tenantId}/Users/{userId}                    -> TenantUser {effectiveOrganizationalRoles:[{id}]}
-//   GET Tenants/{tenantId}/Users/{userId}/OrganizationRoles  -> OrganizationRoleStubPagedResult {items:[{id}]} (effective roles)
-//   GET Users/{userId}/Tenants/Count                         -> int, the number of tenants the user belongs to
 using System.Net.Http.Json;
 using SolsaTec.Shared.OpenApiClients.Users;
 

@@ -15,7 +15,6 @@ namespace BICRMService.DTO.Cases_Requirements
         Annuity,
         Life,
         Insurance,
-        Health,
         ANN,
         LIF
     }

@@ -352,6 +352,7 @@ namespace Telerik.Blazor.Components
                 OnRowRender?.Invoke(row);
                 var expanded = DetailTemplate != null && _expanded.Contains(item);
                 b.OpenElement(33, "tr");
+                b.SetKey(item);
                 b.AddAttribute(34, "class", "k-master-row " + row.Class);
                 if (OnRowClick.HasDelegate)
                     b.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item })));

@@ -1,6 +1,6 @@
 // Stand-in for Telerik UI for Blazor (not served here): TelerikUpload. Chosen files are listed (Remove/Clear) and
 // posted one per request as multipart form data (field SaveField plus OnUpload's RequestData and RequestHeaders) to
-// SaveUrl with the app's HttpClient, raising the upload events.
+// SaveUrl, raising the upload events.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -84,7 +84,9 @@ namespace Telerik.Blazor.Components
 
         public async Task UploadFiles()
         {
-            var http = Services.GetService(typeof(HttpClient)) as HttpClient ?? new HttpClient();
+            // As the browser posts it: the session's cookies and only the headers that OnUpload gives, so a client without
+            // the app's own message handlers (which add headers of their own).
+            var http = (Services.GetService(typeof(IHttpClientFactory)) as IHttpClientFactory)?.CreateClient() ?? new HttpClient();
             foreach (var file in _files.Where(f => f.Content != null).ToList())
             {
                 var files = new List<UploadFileInfo> { file.Info };

@@ -138,7 +138,6 @@ public partial class SiteMaterials
         materialDescriptor = MaterialDescriptors.SingleOrDefault(x => x.MaterialType == _materialCategory);
         if (!materialTypeExists || materialDescriptor is null)
         {
-            // Not a category of this page (e.g. training): nothing at this address.
             materialTypeExists = false;
             _isLoading = false;
             return;

@@ -75,7 +75,7 @@ public class NotificationPhoneNumberPreference : ComponentBase
     {
         showEditPhoneDiv = true;
         showEnterPhoneDiv = true;
-        showVerificationDiv = false; // a Cancel in step 2 leaves it set: the next Edit showed both steps
+        showVerificationDiv = false;
         ResetSendSmsVerificationCodeArea();
         ResetVerifySmsCodeArea();
         phoneNumberValidationModel.PhoneNumber = "";

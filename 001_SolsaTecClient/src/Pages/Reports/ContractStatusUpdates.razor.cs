@@ -238,7 +238,7 @@ public class ContractStatusUpdates : ComponentBase
 		_contractSummaryViewModel.CarrierName = contractInfo.CarrierName;
 		_contractSummaryViewModel.AgentName = contractInfo.AgentName;
 		_contractSummaryViewModel.AgentNumber = contractInfo.AgentNumber;
-		_contractSummaryViewModel.LineOfBusiness = contractInfo.InsuranceLine == "ANN" ? CaseType.Annuity : CaseType.Life;
+		_contractSummaryViewModel.LineOfBusiness = contractInfo.InsuranceLine.Equals("ANN") ? CaseType.Annuity : CaseType.Life;
 		_contractSummaryViewModel.ContractType = contractInfo.ContractType.Contains("Agent:") ? ContractType.CarrierAgent : ContractType.SubagentAgent;
 		_contractSummaryViewModel.Requirements = contractInfo.Requirements;
 	}

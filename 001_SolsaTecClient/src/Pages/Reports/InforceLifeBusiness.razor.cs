@@ -285,7 +285,8 @@ namespace SolsaTec.Client.Pages.Reports
             {
                 _cases = await ReportClient.ListInforceCasesForAgentAsync(LineOfBusinessType.LIFE, _userAccount.GetSessionContactId(), startDate, endDate);
             }
-            else if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
+            
+            if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
                     PermissionType.REPORT_INFORCE_BUSINESS_WHOLESALER,
                     PermissionType.REPORT_INFORCE_BUSINESS_REGIONAL_DIRECTOR
                 ))

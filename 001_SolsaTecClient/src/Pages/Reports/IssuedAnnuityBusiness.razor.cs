@@ -94,14 +94,10 @@ namespace SolsaTec.Client.Pages.Reports
             builder.AddAttribute(7, "Model", dateRange);
             builder.AddAttribute(8, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
             {
-                formBuilder.OpenComponent<DataAnnotationsValidator>(90);
-                formBuilder.CloseComponent();
-                formBuilder.OpenComponent<ValidationSummary>(91);
-                formBuilder.CloseComponent();
                 formBuilder.OpenComponent<BusinessBuilderDateRangePicker>(9);
                 formBuilder.AddAttribute(10, "OnSubmitButtonClicked", EventCallback.Factory.Create(this, SubmitButtonClicked));
                 formBuilder.AddAttribute(11, "DateRange", _dateRange);
-                formBuilder.AddAttribute(12, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => { _dateRange = value; (dateRange.StartDate, dateRange.EndDate) = (value?.Start, value?.End); }));
+                formBuilder.AddAttribute(12, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => _dateRange = value));
                 formBuilder.CloseComponent();
             }));
             builder.AddComponentReferenceCapture(13, form => _editform = (EditForm)form);
@@ -267,7 +263,7 @@ namespace SolsaTec.Client.Pages.Reports
             [Required()]
             public DateTime? EndDate { get; set; }
         }
-        private DateRange dateRange { get; set; } = new DateRange { StartDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), EndDate = DateTime.Today };
+        private DateRange dateRange { get; set; } = new DateRange();
 
         private async Task HandleValidSubmit()
         {

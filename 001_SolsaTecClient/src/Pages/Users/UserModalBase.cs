@@ -60,7 +60,7 @@ public abstract class UserModalBase : ComponentBase
         // Map the usernames object to a list of usernames to make it easier to bind to the UI
         SsoUsernames = Enum.GetValues(typeof(BIFSSSOType))
             .OfType<BIFSSSOType>()
-            .Distinct() // BIFSSSOType has alias names: each value once
+            .Distinct()
             .Where(IsSsoEnabled)
             .ToDictionary(ssoType => ssoType, ssoType => UserModelItem.Usernames
                 ?.SingleOrDefault(username => username.SSOType == ssoType.ToString()))

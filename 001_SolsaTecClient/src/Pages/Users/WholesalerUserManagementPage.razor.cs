@@ -242,8 +242,6 @@ namespace SolsaTec.Client.Pages.Users
             else
             {
                 ToastService.ShowError("Error adding new user.");
-                _createButtonEnabled = true; // the dialog stays open to correct and resend
-                _createButtonText = "Invite";
             }
         }
 
@@ -1089,7 +1087,6 @@ namespace SolsaTec.Client.Pages.Users
             columns.AddAttribute(14, "Template", (RenderFragment<object>)(gridContext => cell =>
             {
                 cell.OpenComponent<UserInviteStatus>(0);
-                cell.SetKey(gridContext); // the cell reads its row once: a new row gets a new cell
                 cell.AddAttribute(1, "userManagementGridRow", gridContext as GridRow);
                 cell.CloseComponent();
             }));
@@ -1107,7 +1104,6 @@ namespace SolsaTec.Client.Pages.Users
                 cell.AddAttribute(4, "ChildContent", (RenderFragment)(actions =>
                 {
                     actions.OpenComponent<UserManagementActions>(0);
-                    actions.SetKey(gridContext);
                     actions.AddAttribute(1, "parentWholesalerUsermanagementPage", this);
                     actions.AddAttribute(2, "gridRow", gridContext as GridRow);
                     actions.CloseComponent();

@@ -47,7 +47,6 @@ public partial class PowerBiReportViewer
 
     int _shownReportId;
 
-    // The container exists only after a render: load the report of ReportId into it then, and again when ReportId changes.
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         if (_shownReportId == ReportId)

@@ -56,7 +56,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
     /// Only collapses, never expands: an open menu at width 700 collapses, and at 1024 nothing
     /// changes.
     /// </summary>
-    private async Task MainClick()
+    private async void MainClick()
     {
         var dim = await BrowserWindowService.GetBrowserWindowDimensionsAsync();
         if ((!_collapseNavMenu) && (dim.Width <= 768))

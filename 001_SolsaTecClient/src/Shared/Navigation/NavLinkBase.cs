@@ -21,7 +21,7 @@ namespace SolsaTec.Client.Shared.Navigation
 
             if (LinkUrl is not null)
             {
-                Attributes["href"] = LinkUrl;
+                Attributes.TryAdd("href", LinkUrl);
             }
         }
     }

@@ -6,7 +6,8 @@ namespace SolsaTec.Shared.Components.Grids
 {
     /// <summary>
     /// A table of Items: Header holds the header cells (sortable columns register their keys here), Rows renders the
-    /// cells of one item. Sorted by CurrentSort or a clicked column, paged by RowsPerPage; a row click raises OnRowClick.
+    /// cells of one item. Items keep the order they are given (CurrentSort only marks its column) until a column header is
+    /// clicked, which sorts them by that column; paged by RowsPerPage; a row click raises OnRowClick.
     /// Pages count from 1 (an InitialPage below 1 is the first page).
     /// </summary>
     [CascadingTypeParameter(nameof(T))]
@@ -23,6 +24,7 @@ namespace SolsaTec.Shared.Components.Grids
 
         private readonly Dictionary<string, Func<T, object>> _columns = new();
         private GridSort _receivedSort;
+        private bool _sortClicked;
         private int _page;
 
         public GridSort Sort { get; private set; }
@@ -31,7 +33,9 @@ namespace SolsaTec.Shared.Components.Grids
 
         protected override void OnParametersSet()
         {
-            if (!ReferenceEquals(CurrentSort, _receivedSort)) Sort = _receivedSort = CurrentSort;
+            if (ReferenceEquals(CurrentSort, _receivedSort)) return;
+            _sortClicked &= ReferenceEquals(CurrentSort, Sort);
+            Sort = _receivedSort = CurrentSort;
         }
 
         internal void AddColumn(string header, Func<T, object> sortBy)
@@ -43,13 +47,14 @@ namespace SolsaTec.Shared.Components.Grids
         internal void SetSort(GridSort sort)
         {
             Sort = sort;
+            _sortClicked = true;
             StateHasChanged();
         }
 
         private List<T> SortedItems()
         {
             var items = Items ?? Enumerable.Empty<T>();
-            if (Sort?.ColumnHeader != null && _columns.TryGetValue(Sort.ColumnHeader, out var key))
+            if (_sortClicked && Sort?.ColumnHeader != null && _columns.TryGetValue(Sort.ColumnHeader, out var key))
             {
                 items = Sort.SortOrientation == SortOrientation.Descending ? items.OrderByDescending(key) : items.OrderBy(key);
             }

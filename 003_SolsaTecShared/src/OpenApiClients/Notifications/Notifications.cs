@@ -198,7 +198,6 @@ namespace SolsaTec.Shared.OpenApiClients.Notifications {
 		[global::System.Runtime.Serialization.EnumMember(Value = @"ThriceDaily")]
 		ThriceDaily = 3,
 
-		// Names the profile page uses (from the API version that named them so): no delivery, and delivery as it happens.
 		None = Disabled,
 		Never = Disabled,
 		Always = Realtime,

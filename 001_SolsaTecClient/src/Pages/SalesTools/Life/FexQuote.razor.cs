@@ -16,7 +16,6 @@ public class FexQuote : ComponentBase
 
     [Inject] private IFexQuoteService FexService { get; set; } = null!;
 
-    // The settings FexQuotesUrl and FexQuotesDemoImageUrl point the quote frame and the demo picture elsewhere (e.g. at this site's server).
     [Inject] private IConfiguration Configuration { get; set; } = null!;
 
     private IReadOnlyList<FexCarrierLinkDto> _carrierLinks = Array.Empty<FexCarrierLinkDto>();

@@ -339,12 +339,10 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
 
                     if (requestFailed)
                     {
-                        // On a non-success status the dialog stays open and shows this message.
                         _errorMessage = "Something went wrong, please try again later.";
                     }
                     else
                     {
-                        // The Ok result carries the uploaded documents the service sends back.
                         MudDialog.Close(DialogResult.Ok(await response.Content.ReadFromJsonAsync<List<ContractRequirementDocumentCache>>()));
                     }
                  }

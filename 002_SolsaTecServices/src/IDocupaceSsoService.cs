@@ -1,0 +1,8 @@
+using AldaLorApiGateway.DTO;
+
+namespace SolsaTec.Services;
+
+public interface IDocupaceSsoService
+{
+    Task<SsoResponseDTO> GetTokenAsync(string request = "", string id = "");
+}

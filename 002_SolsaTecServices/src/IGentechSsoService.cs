@@ -1,0 +1,8 @@
+using AldaLorApiGateway.DTO;
+
+namespace SolsaTec.Services;
+
+public interface IGentechSsoService
+{
+    Task<SsoResponseDTO> GetTokenAsync(string request = "");
+}
