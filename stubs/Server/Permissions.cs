@@ -34,7 +34,7 @@ public static class Permissions
 
         // ListEffectiveOrganizationRolesForUserOnTenant -> OrganizationRoleStubPagedResult
         app.MapGet("/permissions-api/Tenants/{tenantId}/Users/{userId}/OrganizationRoles",
-            (HttpContext context, IConfiguration config, Store store, string tenantId, string userId) =>
+            (IConfiguration config, Store store, string tenantId, string userId) =>
             {
                 var user = config.User();
                 var roles = Same(tenantId, config.Tenant().WholesalerId) && Same(userId, user.Sub) ? Roles(store, user) : [];

@@ -1,7 +1,7 @@
 // Stands in for the outside web sites that the settings link to (iPipeline, Winflex, Firelight, Ensight, Docupace,
 // Gentech, Docebo, the demo site, ...): every such link points at /sso-landing/{site}/... on this server, reached under
 // the host name of the setting OutsideHost, so that the browser leaves the client for it as for another site.
-// The page shows the address it was reached at and what was posted or passed to it.
+// The page shows the path it was reached at and what was posted or passed to it.
 using System.Net;
 using System.Text;
 

@@ -122,7 +122,6 @@ public class GarvolinTests : PageTest
 
         OpenAndWait("/alertdetails/DOCUPACE", "Concierge submission ready for review");
     }
-
 }
 
 public class GarvolinWithoutAccountTests() : PageTest(("Tenant", "garvolin"), ("User:SsoAccounts:7:SsoType", "NONE"))

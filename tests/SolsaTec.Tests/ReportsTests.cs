@@ -157,7 +157,6 @@ public class ReportsTests() : ReportPageTest(With("ViewPending_ViewAllBrokerage_
         app.WaitForAssertion(() => Assert.Equal(7, Rows(app)), Wait);
         Assert.DoesNotContain("Add a Note", Menu(app));
     }
-
 }
 
 public class ReportsPermissionTests() : ReportPageTest([.. With("ViewPendingByWholesalerAndSubshop_LIReports"),

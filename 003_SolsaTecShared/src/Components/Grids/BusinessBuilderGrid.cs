@@ -38,11 +38,7 @@ namespace SolsaTec.Shared.Components.Grids
             Sort = _receivedSort = CurrentSort;
         }
 
-        internal void AddColumn(string header, Func<T, object> sortBy)
-        {
-            _columns[header ?? string.Empty] = sortBy;
-            if (Sort?.ColumnHeader == header) StateHasChanged();
-        }
+        internal void AddColumn(string header, Func<T, object> sortBy) => _columns[header ?? string.Empty] = sortBy;
 
         internal void SetSort(GridSort sort)
         {
