@@ -70,7 +70,15 @@ namespace SolsaTec.Client.Pages.Admin
             addButtonEnabled = false;
 
             var carrierNameToAdd = carrierToAdd.Name.Trim();
-            var status = await commissionsClient.AddCarrierAsync(carrierNameToAdd);
+            string status;
+            try
+            {
+                status = await commissionsClient.AddCarrierAsync(carrierNameToAdd);
+            }
+            catch (Exception)
+            {
+                status = "Error adding carrier.";
+            }
 
             if (string.IsNullOrEmpty(status)) // Empty status means success
             {
@@ -93,8 +101,17 @@ namespace SolsaTec.Client.Pages.Admin
         {
             deleteButtonEnabled = false;
 
-            var response = await commissionsClient.DeleteCarrierAsync(carrierToDelete);
-            if (response.IsSuccessStatusCode)
+            bool deleteSucceeded;
+            try
+            {
+                var response = await commissionsClient.DeleteCarrierAsync(carrierToDelete);
+                deleteSucceeded = response.IsSuccessStatusCode;
+            }
+            catch (Exception)
+            {
+                deleteSucceeded = false;
+            }
+            if (deleteSucceeded)
             {
                 // Hide the window
                 CancelDeleteCarrierDialog();
