@@ -110,7 +110,7 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
                 // category row gets colspan 4.
                 builder.AddAttribute(28, "colspan", _roles.Count + 1);
                 builder.OpenComponent<MudIconButton>(29);
-                builder.AddAttribute(30, "Icon", collapsableCategory.Collapsed ? ExpandLessIcon : ExpandMoreIcon);
+                builder.AddAttribute(30, "Icon", collapsableCategory.Collapsed ? ExpandMoreIcon : ExpandLessIcon);
                 builder.AddAttribute(31, "Style", "width: 40px; fill: #14375E");
                 // The lambda captures this iteration's wrapper (foreach variables are fresh per
                 // pass), so a click toggles only that category.
