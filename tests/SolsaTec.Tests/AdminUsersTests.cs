@@ -126,8 +126,12 @@ public class AdministrationTests() : AdminTest([])
     {
         var app = OpenAndWait("/admin/roles-and-permissions", "Marketing Materials");
         Click(app, () => Row(app, "Marketing Materials").QuerySelectorAll("button").First(b => b.TextContent.Trim() == "View/Edit")); // Agent role
+        app.WaitForAssertion(() => app.Find(".rp-dialog-user-search input").Input("L"), Wait);
         app.WaitForAssertion(() => Row(app, "Lena").QuerySelector("input")!.Change(true), Wait);
         Click(app, () => app.Find(".move-right"));
+        app.Find(".rp-dialog-user-search input").Input("Le"); // a new search after the move keeps Lena excluded
+        app.WaitForAssertion(() => Assert.Contains("Lena", app.FindAll(".rp-dialog-user-content")[1].TextContent), Wait);
+        Assert.DoesNotContain("Lena", app.FindAll(".rp-dialog-user-content")[0].TextContent);
         Click(app, () => Button(app, "Save & Close"));
         app.WaitForAssertion(() => Assert.Equal(2, Server.Services.GetRequiredService<Store>()["rolesAndPermissions"]!["exclusions"]!.AsArray()
             .Count(e => (int)e!["permissionId"]! == 501 && (int)e["roleId"]! == 1)), Wait);

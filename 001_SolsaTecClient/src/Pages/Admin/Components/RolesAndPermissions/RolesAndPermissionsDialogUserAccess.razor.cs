@@ -49,8 +49,8 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
             UsersWithAccess = _permissionDetailsPageViewModel.UsersWithAccess;
             ExcludedUsers = _permissionDetailsPageViewModel.ExcludedUsers;
 
-            _filteredUsersWithAccess = _permissionDetailsPageViewModel.UsersWithAccess;
-            _filteredExcludedUsers = _permissionDetailsPageViewModel.ExcludedUsers;
+            _filteredUsersWithAccess = _permissionDetailsPageViewModel.UsersWithAccess.ToList();
+            _filteredExcludedUsers = _permissionDetailsPageViewModel.ExcludedUsers.ToList();
 
             ContentIsLoading = false;
             ExcludedUserCount = _permissionDetailsPageViewModel.ExcludedUsers.Count;
@@ -63,14 +63,14 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
 
         private void FilterUsersBySearch(string searchValue)
         {
-            _filteredUsersWithAccess = _permissionDetailsPageViewModel.UsersWithAccess.Where(
+            _filteredUsersWithAccess = UsersWithAccess.Where(
                 x =>
                     ((x.Username ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
                      (x.FirstName ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
                      (x.LastName ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase))
  
             ).ToList();
-            _filteredExcludedUsers = _permissionDetailsPageViewModel.ExcludedUsers.Where(
+            _filteredExcludedUsers = ExcludedUsers.Where(
                 x =>
                     ((x.Username ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
                      (x.FirstName ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
@@ -89,6 +89,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
                 }
                 else ChangeSet.Add(new UserExclusionDto() { ExclusionBehavior = ExclusionBehaviors.AddAccess, UserId = row.Id.ToString() });
             }
+            UsersWithAccess.RemoveAll(x => selectedRows.Contains(x));
+            ExcludedUsers.AddRange(selectedRows);
+            ExcludedUsers = ExcludedUsers.OrderBy(x => x.FirstName).ToList();
             _filteredUsersWithAccess.RemoveAll(x => selectedRows.Contains(x));
             _filteredExcludedUsers.AddRange(selectedRows); // transfer all rows in hash to excluded
             _filteredExcludedUsers = _filteredExcludedUsers.OrderBy(x => x.FirstName).ToList(); // reorder
@@ -107,6 +110,9 @@ namespace SolsaTec.Client.Pages.Admin.Components.RolesAndPermissions
                 }
                 else ChangeSet.Add(new UserExclusionDto() { ExclusionBehavior = ExclusionBehaviors.RemoveAccess, UserId = row.Id.ToString() });
             }
+            ExcludedUsers.RemoveAll(x => selectedRows.Contains(x));
+            UsersWithAccess.AddRange(selectedRows);
+            UsersWithAccess = UsersWithAccess.OrderBy(x => x.FirstName).ToList();
             _filteredExcludedUsers.RemoveAll(x => selectedRows.Contains(x));
             _filteredUsersWithAccess.AddRange(selectedRows); // transfer all rows in hash to accessUsers
             _filteredUsersWithAccess = _filteredUsersWithAccess.OrderBy(x => x.FirstName).ToList(); // reorder
