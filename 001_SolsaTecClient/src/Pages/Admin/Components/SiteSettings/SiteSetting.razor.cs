@@ -56,6 +56,7 @@ public partial class SiteSetting
     /// <param name="value"></param>
     private async Task NavigationMenuSettingChangedHandler(ClientSetting setting, bool value, bool showSuccess = true)
     {
+        var previousValue = setting.Enabled;
         setting.Enabled = value;
         var response = await Http.PutAsJsonAsync("ClientConfiguration/ClientSettings", setting);
         if (response.IsSuccessStatusCode)
@@ -69,6 +70,7 @@ public partial class SiteSetting
         }
         else
         {
+            setting.Enabled = previousValue;
             Snackbar.Add($"Error updating the setting {Name}.", Severity.Error);
         }
     }
