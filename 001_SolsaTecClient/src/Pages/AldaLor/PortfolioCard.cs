@@ -50,7 +50,7 @@ namespace SolsaTec.Client.Pages.AldaLor
                     stack.OpenElement(21, "a");
                     stack.AddAttribute(22, "href", LinkRoute);
                     stack.AddAttribute(23, "class", "btn btn-lg btn-outline-primary rounded");
-                    stack.AddContent(24, "Learn More");
+                    stack.AddContent(24, ButtonText ?? "Learn More");
                     stack.CloseElement();
                 }));
                 paper.CloseComponent();
