@@ -96,7 +96,7 @@ public class TacticalPortfolio : ComponentBase
                         __builder5.OpenComponent<MudText>(43);
                         __builder5.AddAttribute(44, "ChildContent", (RenderFragment)(__builder6 =>
                         {
-                            __builder6.AddMarkupContent(45, "\n                    Core Series portfolios invest primarily ETFs. The ETF positions allow the portfolio to be managed for a low overall internal expense cost for the clients (usually between .10 percent aIn varying market conditions, this portfolio may hold as much as 98 percent in global equites or as much as 50 percent in cash. This strategy strives to outperform a 90 percent equity/10 percent fixed income benchmark over the course of a full market cycle.nd .20 percent). The Core Series models are 100 percent invested at all times.\n                ");
+                            __builder6.AddMarkupContent(45, "\n                    In varying market conditions, this portfolio may hold as much as 98 percent in global equites or as much as 50 percent in cash. This strategy strives to outperform a 90 percent equity/10 percent fixed income benchmark over the course of a full market cycle.\n                ");
                         }
                         ));
                         __builder5.CloseComponent();
