@@ -23,6 +23,7 @@ public partial class SSOAuto : ComponentBase
 	private bool             _hasTriggeredLogin;
 	private bool             _isInitialLoad = true;
 	private bool             _hasSsoUser;
+	private bool             _hasLoginFailed;
 
 	private bool _isNewNetXSsoMethodEnabled;
 
@@ -112,7 +113,7 @@ public partial class SSOAuto : ComponentBase
 		_noUserMessage    = $"Cannot locate {SsoType.GetDisplayName()} User Id";
 	}
 
-	private string Message => _isTriggeringLogin ? _loggingInMessage : _hasTriggeredLogin && _hasSsoUser ? _loggedInMessage : _noUserMessage;
+	private string Message => _isTriggeringLogin ? _loggingInMessage : _hasLoginFailed ? $"Could not log in to {SsoType.GetDisplayName()}" : _hasTriggeredLogin && _hasSsoUser ? _loggedInMessage : _noUserMessage;
 	private bool   ShowRetryButton => !_isTriggeringLogin && _hasTriggeredLogin;
 
 	protected override async Task OnInitializedAsync()
@@ -141,6 +142,7 @@ public partial class SSOAuto : ComponentBase
 		if ( _hasSsoUser )
 		{
 			_isTriggeringLogin = true;
+			_hasLoginFailed    = false;
 
 			try
 			{
@@ -156,6 +158,7 @@ public partial class SSOAuto : ComponentBase
 			}
 			catch ( Exception e )
 			{
+				_hasLoginFailed = true;
 				Console.WriteLine( e.Message );
 			}
 		}
