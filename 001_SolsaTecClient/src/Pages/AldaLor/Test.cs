@@ -184,7 +184,7 @@ public partial class Test : ComponentBase
 	private async Task SchwabJsPostEnrollmentHandler()
 	{
 		schwabEnrollmentDto = await _schwabService.RetrieveEnrollmentPage();
-		var result =  JSRuntime.InvokeAsync<bool>("SchwabApiFunctions.OpenWindow",
+		var result = await JSRuntime.InvokeAsync<bool>("SchwabApiFunctions.OpenWindow",
 		                                          schwabEnrollmentDto.EnrollmentUrl,
 		                                          schwabEnrollmentDto.SourceDataEncoded,
 		                                          schwabEnrollmentDto.DigitalSignatureEncoded,
