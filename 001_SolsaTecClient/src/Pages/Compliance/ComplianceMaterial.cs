@@ -93,7 +93,7 @@ public class ComplianceMaterial : ComponentBase
             return;
         }
 
-        HttpResponseMessage httpResponseMessage = await ComplianceMaterialsClient.GetComplianceMaterialAsync(blobName);
+        using HttpResponseMessage httpResponseMessage = await ComplianceMaterialsClient.GetComplianceMaterialAsync(blobName);
 
         await FileHelper.OpenInNewTab(await httpResponseMessage.Content.ReadAsByteArrayAsync(), fileName, httpResponseMessage.Content.Headers.ContentType.ToString());
     }
