@@ -34,6 +34,7 @@ public class ContractProgressPane : ComponentBase
         CurrentContract.ProgressHistory.ForEach(x => x.Description = string.Empty);
         // Last() requires ProgressHistory to hold at least one entry. Only the final entry decides
         // whether a result is shown; earlier Written entries are ignored.
+        resultState = string.Empty;
         if (CurrentContract.ProgressHistory.Last().ProgressState == ContractingEnums.ContractProgressState.Written)
         {
             // A null status name becomes an empty string.
