@@ -321,7 +321,8 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
                         // the next file is read, so the request holds every file's bytes at once.
                         using (var memoryStream = new MemoryStream())
                         {
-                            await file.OpenReadStream(maxFileSize).CopyToAsync(memoryStream);
+                            await using var readStream = file.OpenReadStream(maxFileSize);
+                            await readStream.CopyToAsync(memoryStream);
                             formContent.Add(new ByteArrayContent(memoryStream.ToArray()), "data", file.Name);
                         }
                     }
@@ -352,6 +353,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
                 // Exceptions from validation, reading or posting are logged through Serilog and
                 // the dialog stays open.
                 Log.Error("An error appeared while uploading file: {@error}", e);
+                _errorMessage = "Something went wrong, please try again later.";
             }
             finally
             {
@@ -395,13 +397,18 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Dialogs
 
             // The returned document's Data, Name and Type are passed unchanged to the file helper
             // to save in the browser.
-            var document = await ContractingService.GetDocumentAsync(id, type);
+            try
+            {
+                var document = await ContractingService.GetDocumentAsync(id, type);
 
-            await FileHelper.SaveFile(document.Data, document.Name, document.Type);
-
-            // Restores the default cursor after a completed save.
-            _dialogClass = "k-cursor-default";
-            StateHasChanged();
+                await FileHelper.SaveFile(document.Data, document.Name, document.Type);
+            }
+            finally
+            {
+                // Restores the default cursor after the save completes or fails.
+                _dialogClass = "k-cursor-default";
+                StateHasChanged();
+            }
         }
 
         /// <summary>
