@@ -60,6 +60,7 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
                 ActiveSort = new GridSort("Agent Name", SortOrientation.Descending);
             }
 
+            _recentlyInactiveContractsHashSet = ContractStatusList.Where(x => InactiveFilterItems.Contains(x.CurrentStatus.Value)).ToHashSet();
             _searchValue = SearchValue;
             SearchValueChanged();
         }
@@ -96,8 +97,8 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
                       || (x.ImmediateUpline ?? string.Empty).Contains(searchValue, System.StringComparison.OrdinalIgnoreCase)
                       || (x.Level ?? string.Empty).Contains(searchValue, System.StringComparison.OrdinalIgnoreCase)
                       || (x.ContractType ?? string.Empty).Contains(searchValue, System.StringComparison.OrdinalIgnoreCase)
-                      || x.EffectiveDate.GetValueOrDefault().ToShortDateString().Contains(searchValue, System.StringComparison.OrdinalIgnoreCase)
-                      || x.TerminatedDate.GetValueOrDefault().ToShortDateString().Contains(searchValue, System.StringComparison.OrdinalIgnoreCase)
+                      || x.EffectiveDate?.ToShortDateString().Contains(searchValue, System.StringComparison.OrdinalIgnoreCase) == true
+                      || x.TerminatedDate?.ToShortDateString().Contains(searchValue, System.StringComparison.OrdinalIgnoreCase) == true
                       ).ToList();
         
         internal static List<ContractStatus> GetFilteredList(IEnumerable<ContractStatus> contracts, string searchValue)
