@@ -32,9 +32,11 @@ public class Dashboard : ComponentBase
                         __builder2.AddAttribute(5, "SiteType", SolsaTec.Shared.Enums.WholesalerSiteTypes.LanreLor);
                         __builder2.CloseComponent();
                         __builder2.AddMarkupContent(6, "\n                ");
-                        __builder2.OpenComponent<SolsaTec.Client.Shared.Analytics.PowerBiReportViewer>(7);
-                        __builder2.AddAttribute(8, "ReportId", _reportId);
-                        __builder2.CloseComponent();
+                        if (_reportId != 0) {
+                            __builder2.OpenComponent<SolsaTec.Client.Shared.Analytics.PowerBiReportViewer>(7);
+                            __builder2.AddAttribute(8, "ReportId", _reportId);
+                            __builder2.CloseComponent();
+                        }
                     }
                 }
             }));
