@@ -116,10 +116,16 @@ public partial class SiteMaterials
     {
         material.FetchingMaterial = true;
         StateHasChanged();
-        var document = await _materialService.DownloadMaterial(material.DocumentId, _materialCategory);
-        await FileHelper.OpenInNewTab(await document.Content.ReadAsByteArrayAsync(), "fileName",
-            document.Content.Headers.ContentType.ToString());
-        material.FetchingMaterial = false;
+        try
+        {
+            var document = await _materialService.DownloadMaterial(material.DocumentId, _materialCategory);
+            await FileHelper.OpenInNewTab(await document.Content.ReadAsByteArrayAsync(), "fileName",
+                document.Content.Headers.ContentType.ToString());
+        }
+        finally
+        {
+            material.FetchingMaterial = false;
+        }
     }
 
     List<SiteMaterial> _materials;
