@@ -102,6 +102,12 @@ public class NotificationPhoneNumberPreference : ComponentBase
             ResetVerifySmsCodeArea();
             return new ProfileChangeResponse { Success = false, Message = ErrorMessage(e) };
         }
+        catch (Exception e)
+        {
+            Logger.LogError(e, $"Exception when validating phone number {phoneNumberValidationModel.PhoneNumber}.");
+            ResetVerifySmsCodeArea();
+            return new ProfileChangeResponse { Success = false, Message = "Error verifying code." };
+        }
     }
 
     private async Task<ProfileChangeResponse> OnValidPhoneNumberSubmit()
