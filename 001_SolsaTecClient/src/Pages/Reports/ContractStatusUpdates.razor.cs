@@ -220,6 +220,8 @@ public class ContractStatusUpdates : ComponentBase
 
 	private void SetContractSummary(PendingContract contractInfo)
 	{
+		_contractSummaryViewModel = new();
+
 		if (contractInfo.AgentContactId != default)
 		{
 			_contractSummaryViewModel.ContactId = contractInfo.AgentContactId;
