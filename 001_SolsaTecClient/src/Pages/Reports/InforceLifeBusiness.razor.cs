@@ -286,7 +286,7 @@ namespace SolsaTec.Client.Pages.Reports
                 _cases = await ReportClient.ListInforceCasesForAgentAsync(LineOfBusinessType.LIFE, _userAccount.GetSessionContactId(), startDate, endDate);
             }
             
-            if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
+            else if (await AuthHelper.CurrentUserHasAnyPermissionsAsync(
                     PermissionType.REPORT_INFORCE_BUSINESS_WHOLESALER,
                     PermissionType.REPORT_INFORCE_BUSINESS_REGIONAL_DIRECTOR
                 ))
