@@ -222,6 +222,13 @@ public class InternalAdministrationTests() : AdminTest([("Tenant", "internal")])
     }
 
     [Fact]
+    public void Training_on_the_internal_site_shows_one_launch_button()
+    {
+        var app = OpenAndWait("/accelerate/training_materials", "Launch Training");
+        Assert.Single(app.FindAll("button"), b => b.TextContent.Trim() == "Launch Training");
+    }
+
+    [Fact]
     public void Wholesaler_sites_list_every_site_but_the_internal_one()
     {
         var app = OpenAndWait("/wholesaler/sites", "Lansator Brokerage");

@@ -116,7 +116,7 @@ public class Banner : ComponentBase
                 RenderLogo(content, 0);
                 RenderBannerText(content, 1);
             });
-            if (_ssoEnabled)
+            if (_ssoEnabled && !ShowInternalLaunch)
             {
                 RenderItem(grid, 3, "md", 4, content => RenderLaunchButton(content, 0));
             }
@@ -138,7 +138,7 @@ public class Banner : ComponentBase
             grid.AddAttribute(1, "class", "banner");
             RenderItem(grid, 2, "sm", 12, content => RenderLogo(content, 0));
             RenderItem(grid, 3, "sm", 12, content => RenderBannerText(content, 0));
-            if (_ssoEnabled)
+            if (_ssoEnabled && !ShowInternalLaunch)
             {
                 RenderItem(grid, 4, "sm", 12, content => RenderLaunchButton(content, 0));
             }
