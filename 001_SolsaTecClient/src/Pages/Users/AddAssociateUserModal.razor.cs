@@ -158,6 +158,7 @@ namespace SolsaTec.Client.Pages.Users
         private void CloseDialog()
         {
             _dialogVisible = false;
+            _tcs?.TrySetResult(null);
             StateHasChanged();
         }
 
@@ -167,7 +168,7 @@ namespace SolsaTec.Client.Pages.Users
             __builder.AddAttribute(1, "Modal", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
             __builder.AddAttribute(2, "Width", "434px");
             __builder.AddAttribute(3, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(_dialogVisible));
-            __builder.AddAttribute<bool>(4, "VisibleChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _dialogVisible = __value, _dialogVisible)
+            __builder.AddAttribute<bool>(4, "VisibleChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => { if (__value) _dialogVisible = true; else CloseDialog(); }, _dialogVisible)
             )));
             __builder.AddAttribute(5, "WindowTitle", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
