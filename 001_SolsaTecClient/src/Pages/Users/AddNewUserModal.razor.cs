@@ -46,6 +46,12 @@ namespace SolsaTec.Client.Pages.Users
                 SubmitUserCallback.Invoke(new GARVOLINGridRow(newUser));
                 ToastService.ShowSuccess("User successfully added.");
             }
+            else
+            {
+                ToastService.ShowError("Unable to add user.");
+                IsSubmittingUser = false;
+                return;
+            }
 
             IsSubmittingUser = false;
             UserModelItem = new GARVOLINGridRow();
