@@ -154,7 +154,7 @@ namespace SolsaTec.Client.Pages.Users
                     try
                     {
                         var auth = await IdentityServerClient.UsersGETAsync(Guid.Parse(userManagementGridRow.UserId));
-                        PasswordSetDetails = auth.PasswordSetDate != null ? $"{TimeZoneInfo.ConvertTimeFromUtc(auth.PasswordSetDate.Value.DateTime, GetTimeZone())} CT" : DETAILS_UNAVAILABLE;
+                        PasswordSetDetails = auth.PasswordSetDate != null ? $"{TimeZoneInfo.ConvertTimeFromUtc(auth.PasswordSetDate.Value.UtcDateTime, GetTimeZone())} CT" : DETAILS_UNAVAILABLE;
                     }
                     catch (ApiException ex) when (ex.StatusCode == 404)
                     {
