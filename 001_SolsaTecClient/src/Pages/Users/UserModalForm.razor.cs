@@ -62,7 +62,7 @@ namespace SolsaTec.Client.Pages.Users
         {
             if (OnValidSubmit.HasDelegate)
             {
-                await OnValidSubmit.InvokeAsync();
+                await OnValidSubmit.InvokeAsync(UserModelItem);
             }
         }
 
@@ -72,7 +72,11 @@ namespace SolsaTec.Client.Pages.Users
             builder.AddAttribute(1, "Modal", true);
             builder.AddAttribute(2, "Width", "900px");
             builder.AddAttribute(3, "Visible", ModalVisible);
-            builder.AddAttribute(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => ModalVisible = value));
+            builder.AddAttribute(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, async value =>
+            {
+                ModalVisible = value;
+                await ModalVisibleChanged.InvokeAsync(value);
+            }));
             builder.AddAttribute(5, "WindowTitle", (RenderFragment)(titleBuilder => titleBuilder.AddContent(6, Title)));
             builder.AddAttribute(7, "WindowContent", (RenderFragment)BuildWindowContent);
             builder.AddAttribute(130, "WindowActions", (RenderFragment)(actionsBuilder =>
