@@ -242,6 +242,8 @@ namespace SolsaTec.Client.Pages.Users
             else
             {
                 ToastService.ShowError("Error adding new user.");
+                _createButtonEnabled = true;
+                _createButtonText = "Invite";
             }
         }
 
