@@ -286,8 +286,8 @@ namespace SolsaTec.Client.Services
             try
             {
                 var requestUrl = _clientConfigurationService.ClientConfiguration.IsDirect()
-                    ? $"{_Http.BaseAddress}/Direct/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}"
-                    : $"{_Http.BaseAddress}/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}";
+                    ? $"{_Http.BaseAddress}/Direct/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)))}"
+                    : $"{_Http.BaseAddress}/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)))}";
                 return await _Http.GetFromJsonAsync<PendingCount>(requestUrl);
             }
             catch
@@ -315,7 +315,7 @@ namespace SolsaTec.Client.Services
         #region Private
         private string CreateQueryString(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
         {
-            var linesOfBusinessQuery = "lineOfBusiness=" + string.Join("&lineOfBusiness=", linesOfBusiness);
+            var linesOfBusinessQuery = "lineOfBusiness=" + string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)));
             return $"startDate={startDate:yyyy-MM-dd}&endDate={endDate:yyyy-MM-dd}&{linesOfBusinessQuery}";
         }
         #endregion
