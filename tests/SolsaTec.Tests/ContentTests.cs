@@ -154,7 +154,7 @@ public class ContentTests : PageTest
         app = OpenAndWait("/sales-tools/annuity/annuity-specs", "iframe");
         Assert.StartsWith("/sso-landing/annuity-specs?token=", app.Find("iframe").GetAttribute("src"));
         app = OpenAndWait("/sales-tools/annuity/annuity-rate-watch", "iframe");
-        app.WaitForAssertion(() => Assert.Matches("^http://sites.localhost/sso-landing/annuityratewatch/alvanix/\\?&ptid=dana.whitfield@lansator.example&key=.+", app.Find("iframe").GetAttribute("src")), Wait);
+        app.WaitForAssertion(() => Assert.Matches("^http://sites.localhost/sso-landing/annuityratewatch/alvanix/\\?&ptid=dana.whitfield%40lansator.example&key=.+", app.Find("iframe").GetAttribute("src")), Wait);
     }
 
     [Fact]

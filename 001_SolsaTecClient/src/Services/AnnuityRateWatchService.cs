@@ -17,7 +17,7 @@ namespace SolsaTec.Client.Services
         {
             var annuityRateWatchKey = await GetKeyAsync();
             var annuityRateWatchPtid = userAccount.SupportedUser_PrimaryEmail ?? userAccount.PrimaryEmail;
-            return _Url + annuityRateWatchPtid + "&key=" + annuityRateWatchKey;
+            return _Url + Uri.EscapeDataString(annuityRateWatchPtid ?? string.Empty) + "&key=" + annuityRateWatchKey;
         }
 
         private async Task<string> GetKeyAsync()
