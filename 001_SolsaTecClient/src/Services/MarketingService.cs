@@ -30,7 +30,7 @@ namespace SolsaTec.Client.Services
             try
             {
                 return await _httpClient.GetAsync(
-                    $"{_httpClient.BaseAddress}/v2/Material?blobName={blobName}");
+                    $"{_httpClient.BaseAddress}/v2/Material?blobName={Uri.EscapeDataString(blobName)}");
             }
             catch
             {
