@@ -39,7 +39,7 @@ public class PolicyService : IPolicyService
         var url =
             $"{_httpClient.BaseAddress}/Wholesalers/{clientConfigurationService.WholesalerId}/Case/{caseId}/Attachments/{documentId}/pages/{pageNumber}/preview";
 
-        var response = await _httpClient.GetAsync(url);
+        using var response = await _httpClient.GetAsync(url);
         response.EnsureSuccessStatusCode();
 
         var content = await response.Content.ReadAsByteArrayAsync();
