@@ -23,7 +23,7 @@ namespace SolsaTec.Client.Services
                     ? $"{_Http.BaseAddress}/IPipeline/{gaid}" 
                     : $"{_Http.BaseAddress}/IPipeline";
 
-                var response = await _Http.GetAsync(uri);
+                using var response = await _Http.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     return new GetIPipelineTokenResponse
