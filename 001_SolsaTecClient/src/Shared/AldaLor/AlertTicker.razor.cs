@@ -108,6 +108,10 @@ public partial class AlertTicker: IDisposable
 
                 await Task.Delay(_checkInterval, _cancellationTokenSource.Token);
             }
+            catch (OperationCanceledException) when (_cancellationTokenSource.IsCancellationRequested)
+            {
+                break;
+            }
             catch (Exception)
             {
                 _errorMessage = "An error occurred. Please try again later.";
