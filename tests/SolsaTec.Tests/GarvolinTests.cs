@@ -82,11 +82,12 @@ public class GarvolinTests : PageTest
         Assert.StartsWith("%PDF", pdf);
 
         app = OpenAndWait("/documents", "Transfer of Assets Form");
+        Assert.Contains("Weekly Market Recap", app.Find(".gentech-document-category-filter").TextContent); // subcategories open
         app.WaitForAssertion(() => // clicked again while a late render still shows every document
         {
-            if (app.Markup.Contains("Transfer of Assets Form")) app.FindAll(".k-treeview-leaf").First(l => l.TextContent == "Economic Commentary").Click();
-            Assert.Contains("Weekly Market Recap", app.Markup);
-            Assert.DoesNotContain("Transfer of Assets Form", app.Markup);
+            if (app.Find(".col-sm-8").TextContent.Contains("Transfer of Assets Form")) app.FindAll(".k-treeview-leaf").First(l => l.TextContent == "Economic Commentary").Click();
+            Assert.Contains("Weekly Market Recap", app.Find(".col-sm-8").TextContent);
+            Assert.DoesNotContain("Transfer of Assets Form", app.Find(".col-sm-8").TextContent);
         }, Wait);
     }
 

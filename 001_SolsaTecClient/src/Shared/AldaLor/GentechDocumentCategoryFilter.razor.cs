@@ -86,6 +86,6 @@ public class GentechDocumentCategoryFilter : ComponentBase
     {
         var categoryIds = Documents.Where(d => d.ParentId == 1).Select(d => d.Id).ToList();
 
-        _expandedItems = Documents.Where(d => d.Id == 1 || d.ParentId == 1 || categoryIds.Contains(d.Id)).ToList();
+        _expandedItems = Documents.Where(d => d.Id == 1 || d.ParentId == 1 || categoryIds.Any(id => id == d.ParentId)).ToList();
     }
 }
