@@ -40,7 +40,7 @@ namespace SolsaTec.Client.Shared.AldaLor
                 {
                     if (item.Id == subCat.Id)
                     {
-                        return new GentechDocumentFilterCriteria { SubCategory = subCat.Text };
+                        return new GentechDocumentFilterCriteria { Category = cat.Text, SubCategory = subCat.Text };
                     }
 
                     foreach (var child in items.Where(i => i.ParentId == subCat.Id))
