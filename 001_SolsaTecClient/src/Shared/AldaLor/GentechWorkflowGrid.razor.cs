@@ -46,7 +46,7 @@ namespace SolsaTec.Client.Shared.AldaLor
         };
         private bool Visible { get; set; }
         private List<GentechWorkflowRetrieveTicketDTO> Tickets { get; set; }
-        private SortDescriptor _listOrder = new SortDescriptor("Opened", ListSortDirection.Descending);
+        private SortDescriptor _listOrder = new SortDescriptor(nameof(GentechWorkflowRetrieveTicketDTO.opened), ListSortDirection.Descending);
         #endregion
         protected override async Task OnInitializedAsync()
         {
