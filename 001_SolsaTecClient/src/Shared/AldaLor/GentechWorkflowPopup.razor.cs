@@ -93,7 +93,7 @@ namespace SolsaTec.Client.Shared.AldaLor
             {
                 CurrentItem = searchItem;
                 CurrentParent = searchItem.ParentId.HasValue ? GuidedSupportMenuTreeItems.Single(i => i.Id == searchItem.ParentId) : null;
-                ActiveMenuItems = GuidedSupportMenuTreeItems.FindAll(i => i.ParentId == CurrentParent.Id);
+                ActiveMenuItems = GuidedSupportMenuTreeItems.FindAll(i => i.ParentId == CurrentParent?.Id);
                 _showBreadcrumbs = false;
                 await ClickHandler(searchItem);
             }
@@ -323,7 +323,7 @@ namespace SolsaTec.Client.Shared.AldaLor
 
         private async Task OnTelerikRemoveHandler(UploadEventArgs e)
         {
-            RequestModel.FileCount = Math.Max(0, RequestModel.FileCount - e.Files.Count);
+            RequestModel.FileCount = Math.Max(0, RequestModel.FileCount - e.Files.Count(f => f.InvalidExtension == false && f.InvalidMaxFileSize == false && f.InvalidMinFileSize == false));
             StateHasChanged();
         }
         private async Task OnTelerikSuccessHandler(UploadSuccessEventArgs e)
@@ -436,6 +436,7 @@ namespace SolsaTec.Client.Shared.AldaLor
         private async Task ClientSelected(object currValue)
         {
             CustodianAccountList.Clear();
+            RequestModel.CustodianAccountId = 0;
             if (CurrentItem.SelectAccount != "Hidden")
             {
                 CustodianAccountList = await GentechApiService.RetrieveWorkflowCustodianAccounts(RequestModel.ClientId);
