@@ -45,7 +45,7 @@ namespace SolsaTec.Client.Shared.AldaLor
             _isLoading = true;
             if (!string.IsNullOrEmpty(_overrideUrl))
             {
-                await JsRuntime.InvokeAsync<object>("open", _overrideUrl, "_blank");
+                await JsRuntime.InvokeVoidAsync("open", _overrideUrl, "_blank");
                 _isLoading = false;
                 return;
             }
