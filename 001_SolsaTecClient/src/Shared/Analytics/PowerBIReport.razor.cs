@@ -7,13 +7,14 @@ using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.Blazor.Components;
 
 namespace SolsaTec.Client.Shared.Analytics
 {
     [Authorize]
-    public class PowerBIReport : ComponentBase
+    public class PowerBIReport : ComponentBase, IDisposable
     {
         [Inject]
         private IPowerBiCatalogService PowerBiCatalogService { get; set; } = default!;
@@ -36,6 +37,8 @@ namespace SolsaTec.Client.Shared.Analytics
         private ReportDTO _Report { get; set; }
 
         private ElementReference _ReportContainer { get; set; }
+
+        private CancellationTokenSource? _TokenRefreshCts;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -67,6 +70,7 @@ namespace SolsaTec.Client.Shared.Analytics
         protected override async Task OnParametersSetAsync()
         {
             await base.OnParametersSetAsync();
+            if (_ReportContainer.Id is null) return; // Not rendered yet, the report is shown after the first render
 
             await JSRuntime.InvokeVoidAsync("PowerBIFunctions.reset", _ReportContainer);
 
@@ -80,8 +84,18 @@ namespace SolsaTec.Client.Shared.Analytics
                 ShowNavigation
             );
 
-            await SetTokenExpirationListenerAsync();
+            _TokenRefreshCts?.Cancel();
+            _TokenRefreshCts = new CancellationTokenSource();
+            _ = SetTokenExpirationListenerAsync();
         }
+
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            await base.OnAfterRenderAsync(firstRender);
+            if (firstRender) await OnParametersSetAsync();
+        }
+
+        public void Dispose() => _TokenRefreshCts?.Cancel();
 
         private enum ReportLayout { Master, MobilePortrait, MobileLandscape };
         private bool _isMobile = false; //Starts with the assumption desktop unless it tells us otherwise
@@ -102,16 +116,27 @@ namespace SolsaTec.Client.Shared.Analytics
 
         private async Task SetTokenExpirationListenerAsync()
         {
-            // Set timer to refresh access token 2 minutes before it expired
-            int tokenNeedsRefreshBeforeInMs = (int)((this.Report.TokenExpiration.Subtract(DateTime.UtcNow)).TotalMilliseconds - 2 * 60 * 1000);
-            if (tokenNeedsRefreshBeforeInMs < 0) // Token is already expired or about to expire, refresh it right away.
-                await UpdateToken();
-            else
-                await Task.Delay(new TimeSpan(0, 0, 0, 0, tokenNeedsRefreshBeforeInMs)).ContinueWith(async _ =>
-                { // Countdown is over, let's refresh our access token.
+            var cancellationToken = _TokenRefreshCts?.Token ?? CancellationToken.None;
+            try
+            {
+                // Set timer to refresh access token 2 minutes before it expired
+                int tokenNeedsRefreshBeforeInMs = (int)((this.Report.TokenExpiration.Subtract(DateTime.UtcNow)).TotalMilliseconds - 2 * 60 * 1000);
+                if (tokenNeedsRefreshBeforeInMs < 0) // Token is already expired or about to expire, refresh it right away.
                     await UpdateToken();
-                    SetTokenExpirationListenerAsync(); // Update token needs to call itself on expiration
-                });
+                else
+                {
+                    await Task.Delay(new TimeSpan(0, 0, 0, 0, tokenNeedsRefreshBeforeInMs), cancellationToken);
+                    // Countdown is over, let's refresh our access token.
+                    await UpdateToken();
+                    cancellationToken.ThrowIfCancellationRequested();
+                    await SetTokenExpirationListenerAsync(); // Update token needs to call itself on expiration
+                }
+            }
+            catch (OperationCanceledException) { }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "Refreshing the report token failed");
+            }
         }
 
         private async Task UpdateToken()
