@@ -7,7 +7,7 @@ using Microsoft.JSInterop;
 namespace SolsaTec.Client.Shared.Analytics;
 
 [Authorize]
-public partial class PowerBiReportViewer
+public partial class PowerBiReportViewer : IDisposable
 {
     enum ReportLayout
     {
@@ -24,6 +24,7 @@ public partial class PowerBiReportViewer
     ReportLayout _currentLayout = default;
 
     private static Action _renderedAction;
+    private readonly CancellationTokenSource _tokenRefreshCts = new();
 
 
     [Parameter]
@@ -97,10 +98,21 @@ public partial class PowerBiReportViewer
         else
         {
             TimeSpan tokenExpiresIn = new(0, 0, 0, 0, (int)ms);
-            await Task.Delay(tokenExpiresIn).ContinueWith(async (_) =>
+            await Task.Delay(tokenExpiresIn, _tokenRefreshCts.Token).ContinueWith(async (delayTask) =>
             {
-                await UpdateToken();
-                SetTokenExpirationListenerAsync(); // Resets the listener for refreshed token 
+                if (delayTask.IsCanceled)
+                {
+                    return;
+                }
+                try
+                {
+                    await UpdateToken();
+                    await SetTokenExpirationListenerAsync(); // Resets the listener for refreshed token 
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogError(ex, "Failed to refresh the report token");
+                }
             });
         }
     }
@@ -148,6 +160,11 @@ public partial class PowerBiReportViewer
     {
         _reportIsRendered = true;
         StateHasChanged();
+    }
+
+    public void Dispose()
+    {
+        _tokenRefreshCts.Cancel();
     }
 
     [JSInvokable]
