@@ -172,7 +172,7 @@ namespace SolsaTec.Client.Shared.Grids
                         cardBuilder.AddAttribute(79, "Title", requirement.Type);
                         cardBuilder.AddAttribute(80, "ChildContent", (RenderFragment)(alertBuilder =>
                         {
-                            alertBuilder.AddContent(81, requirement.Type);
+                            alertBuilder.AddContent(81, string.Join(" ", requirement.Items.Where(detail => !string.IsNullOrEmpty(detail))));
                         }));
                         cardBuilder.CloseComponent();
                     }
@@ -182,7 +182,7 @@ namespace SolsaTec.Client.Shared.Grids
                         cardBuilder.AddAttribute(83, "Title", requirement.Type);
                         cardBuilder.AddAttribute(84, "ChildContent", (RenderFragment)(statusBuilder =>
                         {
-                            statusBuilder.AddContent(85, requirement.Type);
+                            statusBuilder.AddContent(85, string.Join(" ", requirement.Items.Where(detail => !string.IsNullOrEmpty(detail))));
                         }));
                         cardBuilder.CloseComponent();
                     }
@@ -293,6 +293,7 @@ namespace SolsaTec.Client.Shared.Grids
 
         private void SetContractSummary(Contract contractInfo)
         {
+            _contractSummaryViewModel = new ContractSummaryViewModel();
             if (contractInfo.AgentId.HasValue)
                 _contractSummaryViewModel.ContactId = contractInfo.AgentId.Value;
 
