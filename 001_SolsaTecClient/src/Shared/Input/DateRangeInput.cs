@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using SolsaTec.Client.Shared.Validation;
@@ -54,7 +55,7 @@ public class DateRangeInput : ComponentBase
         builder.CloseComponent();
     }
 
-    private async void HandleValidSubmit()
+    private async Task HandleValidSubmit()
     {
         await OnSubmit.InvokeAsync(DateRangeValue);
     }
