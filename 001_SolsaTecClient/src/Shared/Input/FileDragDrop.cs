@@ -117,7 +117,7 @@ public class FileDragDrop : ComponentBase
         _dropClass = string.Empty;
         _fileSizeError = false;
         _fileTypeError = false;
-        if (args.GetMultipleFiles(10) is not { } files)
+        if (args.FileCount > 10 || args.GetMultipleFiles(10) is not { } files)
             return;
 
         foreach (var file in files)
