@@ -62,6 +62,7 @@ public partial class MainLayout : LayoutComponentBase, IDisposable
         if ((!_collapseNavMenu) && (dim.Width <= 768))
         {
             _collapseNavMenu = !_collapseNavMenu;
+            StateHasChanged();
         }
     }
 
