@@ -21,7 +21,11 @@ namespace SolsaTec.Client.Shared.Navigation
 
             if (LinkUrl is not null)
             {
-                Attributes.TryAdd("href", LinkUrl);
+                Attributes["href"] = LinkUrl;
+            }
+            else
+            {
+                Attributes.Remove("href");
             }
         }
     }
