@@ -89,7 +89,11 @@ public class RequestServicesMenu : ComponentBase, IDisposable
             return;
         }
 
-        if (item.Url is not null)
-            Navigation.NavigateTo(item.Url);
+        if (string.IsNullOrEmpty(item.Url))
+        {
+            return;
+        }
+
+        Navigation.NavigateTo(item.Url);
     }
 }
