@@ -62,7 +62,7 @@ public partial class AttachmentPreviewWindow
 
     private async Task HandleAttachmentChange()
     {
-        ClearPreviews();
+        await ClearPreviews();
         await LoadMorePreviews();
     }
 
@@ -81,7 +81,10 @@ public partial class AttachmentPreviewWindow
             var pageUrl = await FileHelper.CreateObjectUrl(pageFileInfo.Data, pageFileInfo.MimeType);
 
             if (selectedAttachment != Attachment)
+            {
+                await FileHelper.RevokeObjectUrls(new[] { pageUrl });
                 break;
+            }
 
             _pagePreviewUrls.Add(pageUrl);
             StateHasChanged();
@@ -102,7 +105,10 @@ public partial class AttachmentPreviewWindow
     {
         IsVisible = currentVisible;
         if (!IsVisible)
+        {
             await ClearPreviews();
+            _prevAttachment = null;
+        }
         await IsVisibleChanged.InvokeAsync(IsVisible);
     }
 
