@@ -18,7 +18,7 @@ public class AnnuityRateWatchService : IAnnuityRateWatchService
     {
         var key = await GetKeyAsync();
         var email = userAccount.SupportedUser_PrimaryEmail ?? userAccount.PrimaryEmail;
-        return _Url + email + "&key=" + key;
+        return _Url + Uri.EscapeDataString(email ?? string.Empty) + "&key=" + key;
     }
 
     private async Task<string> GetKeyAsync()
@@ -27,7 +27,7 @@ public class AnnuityRateWatchService : IAnnuityRateWatchService
         {
             return await _Http.GetStringAsync($"{_Http.BaseAddress}/v2/Key");
         }
-        catch (AccessTokenNotAvailableException ex) { return null; }
+        catch (AccessTokenNotAvailableException ex) { ex.Redirect(); return null; }
     }
 
     private static readonly string _Url = "https://members.annuityratewatch.com/alvanix/?&ptid=";
