@@ -34,7 +34,7 @@ namespace SolsaTec.Services
             var url =
                 $"{_Http.BaseAddress}/Wholesalers/{_clientConfigurationService.ClientConfiguration.WholesalerId}/Contract/{contractId}/Attachments/{documentId}/pages/{pageNumber}/preview";
 
-            var response = await _Http.GetAsync(url);
+            using var response = await _Http.GetAsync(url);
 
             response.EnsureSuccessStatusCode();
 
