@@ -15,7 +15,7 @@ public class DocupaceSsoService : IDocupaceSsoService
         try
         {
             Console.WriteLine("In GetTokenAsync");
-            return await _Http.GetFromJsonAsync<SsoResponseDTO>($"{_Http.BaseAddress}/docupacesso?request={request}&id={id}");
+            return await _Http.GetFromJsonAsync<SsoResponseDTO>($"{_Http.BaseAddress}/docupacesso?request={Uri.EscapeDataString(request ?? "")}&id={Uri.EscapeDataString(id ?? "")}");
         }
         catch (Microsoft.AspNetCore.Components.WebAssembly.Authentication.AccessTokenNotAvailableException)
         {
