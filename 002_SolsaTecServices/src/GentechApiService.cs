@@ -32,7 +32,7 @@ public class GentechApiService : IGentechApiService
 
     public async Task<List<GentechWorkflowRetrieveTicketDTO>> RetrieveWorkflowTickets(string ticketCondition)
     {
-        return await TryGetEndpointOrDefaultAsync<List<GentechWorkflowRetrieveTicketDTO>>($"retrieveworkflowtickets?ticketCondition={ticketCondition}", new List<GentechWorkflowRetrieveTicketDTO>(), _defaultJsonSerializerOptions);
+        return await TryGetEndpointOrDefaultAsync<List<GentechWorkflowRetrieveTicketDTO>>($"retrieveworkflowtickets?ticketCondition={Uri.EscapeDataString(ticketCondition ?? string.Empty)}", new List<GentechWorkflowRetrieveTicketDTO>(), _defaultJsonSerializerOptions);
     }
 
     public async Task<List<GentechGuidedSupportTreeItemDTO>> RetrieveGuidedSupportMenuTree()
