@@ -22,9 +22,9 @@ namespace SolsaTec.Services
 
         public async Task<IEnumerable<GlobalUserManagementUserDto>> ListAllUsers()
         {
-            var req = new HttpRequestMessage(HttpMethod.Get, "Users");
+            using var req = new HttpRequestMessage(HttpMethod.Get, "Users");
             req.EnableBrowserResponseStreaming();
-            var response = await _httpClient.SendAsync(req, HttpCompletionOption.ResponseHeadersRead);
+            using var response = await _httpClient.SendAsync(req, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
 
             return await response.Content.ReadFromJsonAsync<IEnumerable<GlobalUserManagementUserDto>>();
