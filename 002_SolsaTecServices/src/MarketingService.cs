@@ -34,7 +34,7 @@ namespace SolsaTec.Services
         {
             try
             {
-                return await _Http.GetAsync($"{_Http.BaseAddress}/v2/Material?blobName={blobName}");
+                return await _Http.GetAsync($"{_Http.BaseAddress}/v2/Material?blobName={Uri.EscapeDataString(blobName)}");
             }
             catch (AccessTokenNotAvailableException)
             {
