@@ -41,7 +41,7 @@ namespace SolsaTec.Services
         public async Task<DocumentFileInfo> GetAttachmentPagePreview(Guid caseId, int documentId, int pageNumber)
         {
             var uri = $"{_Http.BaseAddress}/Wholesalers/{_clientConfigurationService.ClientConfiguration.WholesalerId}/Case/{caseId}/Attachments/{documentId}/pages/{pageNumber}/preview";
-            var response = await _Http.GetAsync(uri);
+            using var response = await _Http.GetAsync(uri);
             response.EnsureSuccessStatusCode();
 
             var documentFileInfo = new DocumentFileInfo(
