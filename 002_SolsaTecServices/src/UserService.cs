@@ -29,6 +29,7 @@ namespace SolsaTec.Services
             }
             catch (AccessTokenNotAvailableException ex)
             {
+                ex.Redirect();
                 return null;
             }
         }
