@@ -31,6 +31,7 @@ namespace SolsaTec.Services
             }
             catch (AccessTokenNotAvailableException ex)
             {
+                ex.Redirect();
                 return new List<VEOUser>();
             }
         }
