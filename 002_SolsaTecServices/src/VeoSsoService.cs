@@ -1,5 +1,6 @@
 using AldaLorApiGateway.DTO;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+using System;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
@@ -20,11 +21,12 @@ namespace SolsaTec.Services
             try
             {
                 var url = $"{_Http.BaseAddress}/v2veosso?" +
-                    $"request={request}&sessiontarget={sessiontarget}&referenceid={referenceid}";
+                    $"request={Uri.EscapeDataString(request ?? "")}&sessiontarget={Uri.EscapeDataString(sessiontarget ?? "")}&referenceid={Uri.EscapeDataString(referenceid ?? "")}";
                 return await _Http.GetFromJsonAsync<SsoResponseDTO>(url);
             }
             catch (AccessTokenNotAvailableException ex)
             {
+                ex.Redirect();
                 return new SsoResponseDTO();
             }
         }
