@@ -26,7 +26,8 @@ namespace SolsaTec.Services
             }
             catch (AccessTokenNotAvailableException ex)
             {
-                return null;
+                ex.Redirect();
+                return new List<BIApiGateway.DTO.UserManagementUserDTO>();
             }
         }
         
