@@ -11,14 +11,14 @@ namespace SolsaTec.Shared.Services
     {
         public bool IsInternalUser(ClaimsIdentity identity)
         {
-            var roleClaim = identity.Claims.FirstOrDefault(c => c.Type == ClaimTypes.Role || c.Type == "role");
+            var roleClaims = identity.Claims.Where(c => c.Type == ClaimTypes.Role || c.Type == "role").ToList();
 
-            if (roleClaim == null)
+            if (roleClaims.Count == 0)
             {
                 return false;
             }
 
-            var roles = ToJson(roleClaim.Value) ?? new List<string> { roleClaim.Value };
+            var roles = roleClaims.SelectMany(roleClaim => ToJson(roleClaim.Value) ?? new List<string> { roleClaim.Value });
 
             var internalRoles = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             {
