@@ -11,6 +11,7 @@ namespace SolsaTec.Shared.Services
     public class LazyCacheWrapper : ILazyCacheWrapper
     {
         private readonly IMemoryCache _memoryCache;
+        private static readonly object _createLock = new object();
 
         public LazyCacheWrapper(IMemoryCache memoryCache)
         {
@@ -40,13 +41,15 @@ namespace SolsaTec.Shared.Services
             }
 
             // Try to get the cached value
-            if (_memoryCache.TryGetValue(key, out Lazy<Task<T>> lazyResult))
+            Lazy<Task<T>> lazyResult;
+            lock (_createLock)
             {
-                return await lazyResult.Value;
+                if (!_memoryCache.TryGetValue(key, out lazyResult))
+                {
+                    lazyResult = new Lazy<Task<T>>(createItem, mode);
+                    _memoryCache.Set(key, lazyResult, options);
+                }
             }
-
-            lazyResult = new Lazy<Task<T>>(createItem, mode);
-            _memoryCache.Set(key, lazyResult, options);
 
             return await lazyResult.Value;
         }
