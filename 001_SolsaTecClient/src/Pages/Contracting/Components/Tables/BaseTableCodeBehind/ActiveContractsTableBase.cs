@@ -50,6 +50,8 @@ public class ActiveContractsTableBase : ComponentBase
     {
         ActiveSort ??= new GridSort("Agent Name", SortOrientation.Ascending);
 
+        _activeContractsHashSet = ContractStatusList
+            .Where(x => ActiveFilterItems.Contains(x.CurrentStatus.Value)).ToHashSet();
         _searchValue = SearchValue;
         SearchValueChanged();
     }
@@ -100,8 +102,8 @@ public class ActiveContractsTableBase : ComponentBase
                 (x.ImmediateUpline ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
                 (x.Level ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
                 (x.ContractType ?? string.Empty).Contains(searchValue, StringComparison.OrdinalIgnoreCase) ||
-                (x.EffectiveDate.GetValueOrDefault().ToShortDateString().Contains(searchValue, StringComparison.OrdinalIgnoreCase)) ||
-                (x.TerminatedDate.GetValueOrDefault().ToShortDateString().Contains(searchValue, StringComparison.OrdinalIgnoreCase)))
+                (x.EffectiveDate?.ToShortDateString().Contains(searchValue, StringComparison.OrdinalIgnoreCase) == true) ||
+                (x.TerminatedDate?.ToShortDateString().Contains(searchValue, StringComparison.OrdinalIgnoreCase) == true))
             .ToList();
     }
 
