@@ -156,11 +156,11 @@ public partial class AgentContractingGridV3 : ComponentBase
     }
 
     /// <summary>
-    /// Ids are copied only when present, so an empty Guid or a null WholesalerId leaves the view
-    /// model's existing value in place.
+    /// Starts from a fresh view model; ids are copied only when present.
     /// </summary>
     private void SetContractSummary(PendingContract contractInfo)
     {
+        _contractSummaryViewModel = new ContractSummaryViewModel();
         if (contractInfo.AgentContactId != Guid.Empty)
         {
             _contractSummaryViewModel.ContactId = contractInfo.AgentContactId;
