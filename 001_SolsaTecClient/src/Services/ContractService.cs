@@ -37,7 +37,7 @@ namespace SolsaTec.Client.Services
         {
             var url = $"{_Http.BaseAddress}/Wholesalers/{_clientConfigurationService.ClientConfiguration.WholesalerId}/Contract/{contractId}/Attachments/{documentId}/pages/{pageNumber}/preview";
 
-            var response = await _Http.GetAsync(url);
+            using var response = await _Http.GetAsync(url);
             response.EnsureSuccessStatusCode();
 
             return new DocumentFileInfo(await response.Content.ReadAsByteArrayAsync(), response.Content.Headers.ContentType.MediaType, response.Content.Headers.ContentDisposition?.FileName);
