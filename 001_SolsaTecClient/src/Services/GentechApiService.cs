@@ -34,7 +34,7 @@ namespace SolsaTec.Client.Services
         public async Task<List<GentechWorkflowRetrieveTicketDTO>> RetrieveWorkflowTickets(string ticketCondition)
         {
             return await TryGetEndpointOrDefaultAsync<List<GentechWorkflowRetrieveTicketDTO>>(
-                "retrieveworkflowtickets?ticketCondition=" + ticketCondition, new List<GentechWorkflowRetrieveTicketDTO>(), _defaultJsonSerializerOptions);
+                "retrieveworkflowtickets?ticketCondition=" + Uri.EscapeDataString(ticketCondition ?? string.Empty), new List<GentechWorkflowRetrieveTicketDTO>(), _defaultJsonSerializerOptions);
         }
 
         public async Task<List<GentechGuidedSupportTreeItemDTO>> RetrieveGuidedSupportMenuTree()
