@@ -234,8 +234,8 @@ public class AnalyticsService : IAnalyticsService
         try
         {
             var api = _clientConfigurationService.ClientConfiguration.IsDirect()
-                ? $"{_Http.BaseAddress}/Direct/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}"
-                : $"{_Http.BaseAddress}/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness)}";
+                ? $"{_Http.BaseAddress}/Direct/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)))}"
+                : $"{_Http.BaseAddress}/Agent/PendingCount?lineOfBusiness={string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)))}";
             return await _Http.GetFromJsonAsync<PendingCount>(api);
         }
         catch (AccessTokenNotAvailableException ex) { return null; }
@@ -255,7 +255,7 @@ public class AnalyticsService : IAnalyticsService
 
     private string CreateQueryString(DateTime startDate, DateTime endDate, List<string> linesOfBusiness)
     {
-        var linesOfBusinessQueryString = "lineOfBusiness=" + string.Join("&lineOfBusiness=", linesOfBusiness);
+        var linesOfBusinessQueryString = "lineOfBusiness=" + string.Join("&lineOfBusiness=", linesOfBusiness.ConvertAll(s => Uri.EscapeDataString(s ?? string.Empty)));
         return $"startDate={startDate:yyyy-MM-dd}&endDate={endDate:yyyy-MM-dd}&{linesOfBusinessQueryString}";
     }
 }
