@@ -102,7 +102,7 @@ namespace SolsaTec.Client.Services
             return await TryOrExceptionDefaultAsync(async () =>
             {
                 return await _httpClient.GetFromJsonAsync<List<UserManagementUserDTO>>(_httpClient.BaseAddress + "/Users");
-            }, null);
+            }, new List<UserManagementUserDTO>());
 
         }
 
