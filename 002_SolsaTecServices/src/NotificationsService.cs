@@ -1,74 +1,40 @@
 using System;
-using System.Net.Http;
-using System.Net.Http.Json;
-using System.Text.Json;
+using System.Collections.Generic;
+using SolsaTec.Shared.OpenApiClients.Notifications;
 using System.Threading.Tasks;
 using SolsaTec.Shared;
-using SolsaTec.Shared.Services;
-using BusinessBuilderMVC.Shared.ViewModels;
-using SolsaTec.Shared.OpenApiClients.Notifications;
+using System.Net.Http.Json;
 
 namespace SolsaTec.Services
 {
-    public class NotificationPublishingService : INotificationPublishingService
+    public class NotificationsService
     {
-        public HttpClient _http { get; }
+        private readonly INotificationsClient _notificationsClient;
 
-        public NotificationPublishingService(HttpClient http)
+        public NotificationsService(INotificationsClient notificationsClient)
         {
-            _http = http;
+            _notificationsClient = notificationsClient;
         }
 
-        public async Task PublishMaterialsNotification(NotificationPublishingType notificationPublishingType)
+        public async Task<SubscriberDto> CreateBusinessBuilderSubscriber(UserAccount userAccount, string timeZoneId = "America/Chicago")
         {
-            BusinessBuilderMaterialType materialType;
-            switch (notificationPublishingType)
+            var alternativeIds = new List<AlternateIdDto> { new AlternateIdDto { Type = "BusinessBuilderUserId", Value = userAccount.UserId.ToString() } };
+            if (userAccount.GetSessionContactId() != Guid.Empty)
             {
-                case NotificationPublishingType.ProductAndRateAnnouncement:
-                    materialType = BusinessBuilderMaterialType.ProductAndRateAnnouncement;
-                    break;
-                case NotificationPublishingType.ComplianceMaterial:
-                    materialType = BusinessBuilderMaterialType.Compliance;
-                    break;
-                case NotificationPublishingType.MarketingMaterial:
-                    materialType = BusinessBuilderMaterialType.Marketing;
-                    break;
-                case NotificationPublishingType.ImportantUpdateMaterial:
-                    materialType = BusinessBuilderMaterialType.ImportantUpdate;
-                    break;
-                default:
-                    throw new NotImplementedException();
+                alternativeIds.Add(new AlternateIdDto { Type = "contactId", Value = userAccount.GetSessionContactId().ToString() });
             }
 
-            var request = new MaterialsAddedNotice
+            var creationDto = new SubscriberCreationDto
             {
-                MaterialType = materialType,
+                SmsEnabled = false,
+                EmailEnabled = false, // Subscribers start with no email class enabled, since transactional and marketing subscriptions are not yet distinguished.
+                EmailAddress = userAccount.PrimaryEmail,
+                AlternateIds = alternativeIds,
+                TimeZone = timeZoneId,
             };
 
-            var response = await _http.PostAsJsonAsync(_http.BaseAddress?.ToString() + "MaterialsNotices/Added", request);
-            response.EnsureSuccessStatusCode();
+            var subscriber = await _notificationsClient.CreateSubscriberAsync(creationDto);
+            return subscriber;
         }
-
-        public async Task PublishFeaturesNotification(String featureDescription, String featureSummary)
-        {
-            var request = new FeaturesAddedNotice
-            {
-                FeatureDescription = featureDescription,
-                FeatureSummary = featureSummary,
-            };
-            var response = await _http.PostAsJsonAsync(_http.BaseAddress?.ToString() + "FeaturesNotices/Added", request);
-            response.EnsureSuccessStatusCode();
-        }
-    }
-
-    public class MaterialsAddedNotice
-    {
-        public BusinessBuilderMaterialType MaterialType { get; set; }
-    }
-
-    public class FeaturesAddedNotice
-    {
-        public String FeatureDescription { get; set; }
-        public String FeatureSummary { get; set; }
     }
 }
