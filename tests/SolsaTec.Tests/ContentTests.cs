@@ -68,7 +68,7 @@ public class ContentTests : PageTest
     public async Task Profile_verifies_a_phone_sets_the_time_zone_and_saves_preferences()
     {
         var app = OpenAndWait("/profile", "dwhitfield");
-        Assert.Contains("312-555-0147", app.Markup);
+        app.WaitForAssertion(() => Assert.Contains("312-555-0147", app.Markup), Wait); // the subscriber loads after the user
         Edit(app, "Notification Phone:", "#smsNumberTextBox");
         app.Find("#smsNumberTextBox").Input("6085550188");
         app.FindAll("button").First(b => b.TextContent.Trim() == "Send Code").Click();
