@@ -40,12 +40,6 @@ public class ActiveContractsTableBase : ComponentBase
         set => ActiveSort = value;
     }
 
-    protected override void OnInitialized()
-    {
-        _activeContractsHashSet = ContractStatusList
-            .Where(x => ActiveFilterItems.Contains(x.CurrentStatus.Value)).ToHashSet();
-    }
-
     protected override void OnParametersSet()
     {
         ActiveSort ??= new GridSort("Agent Name", SortOrientation.Ascending);

@@ -47,11 +47,6 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
             ContractStatusType.Received
         }.Select(x => x.Value);
 
-        protected override void OnInitialized()
-        {
-                _inProgressContractsHashSet = ContractStatusList.Where(x => InProgressFilterItems.Contains(x.CurrentStatus.Value)).ToHashSet();
-        }
-
         protected override void OnParametersSet()
         {
             if (ActiveSort is null)

@@ -48,11 +48,6 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
         [Parameter]
         public int CurrentPage { get; set; }
 
-        protected override void OnInitialized()
-        {
-                _recentlyInactiveContractsHashSet = ContractStatusList.Where(x => InactiveFilterItems.Contains(x.CurrentStatus.Value)).ToHashSet();
-        }
-
         protected override void OnParametersSet()
         {
             if (ActiveSort is null)
