@@ -310,10 +310,7 @@ namespace SolsaTec.Client.Shared.AldaLor
         {
             foreach (var file in e.Files)
             {
-                if (file.InvalidExtension == false &&
-                    file.InvalidMaxFileSize == false &&
-                    file.InvalidMinFileSize == false
-                    )
+                if (IsValidFile(file))
                 {
                     RequestModel.FileCount++;
                 }
@@ -321,9 +318,12 @@ namespace SolsaTec.Client.Shared.AldaLor
             StateHasChanged();
         }
 
+        private static bool IsValidFile(UploadFileInfo file) =>
+            file.InvalidExtension == false && file.InvalidMaxFileSize == false && file.InvalidMinFileSize == false;
+
         private async Task OnTelerikRemoveHandler(UploadEventArgs e)
         {
-            RequestModel.FileCount = Math.Max(0, RequestModel.FileCount - e.Files.Count(f => f.InvalidExtension == false && f.InvalidMaxFileSize == false && f.InvalidMinFileSize == false));
+            RequestModel.FileCount = Math.Max(0, RequestModel.FileCount - e.Files.Count(IsValidFile));
             StateHasChanged();
         }
         private async Task OnTelerikSuccessHandler(UploadSuccessEventArgs e)
