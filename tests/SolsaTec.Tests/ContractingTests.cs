@@ -75,6 +75,17 @@ public class ContractingTests : PageTest
 
         var reloaded = OpenAndWait($"/contracting/contract-status-details?contractDetailId={Dana}", "Enter an Upline");
         Assert.DoesNotContain("Select a Level", reloaded.Markup);
+
+        // A document gone from the server by the time it is downloaded: the pane says so, no spinner stays.
+        // The documents load in the background, and their own re-render comes from off the renderer's thread here:
+        // the page shows them at its next render, here the click on the Requirements tab.
+        for (var until = DateTime.Now + Wait; !reloaded.Markup.Contains("Associated Documents (3)") && DateTime.Now < until; Thread.Sleep(100))
+            Click(reloaded, ".mud-tab", "Requirements");
+        Click(reloaded, ".mud-tab", "Associated Documents (3)");
+        Server.Services.GetRequiredService<SolsaTec.StandIn.Store>().Array("contracts")[0]!["documents"]!.AsArray().Clear();
+        reloaded.WaitForAssertion(() => reloaded.Find("#downloadDocumentButton").Click(), Wait);
+        reloaded.WaitForAssertion(() => Assert.Contains("unable to display the Associated Document(s)", reloaded.Markup), Wait);
+        Assert.Empty(reloaded.FindAll(".loading-dial"));
     }
 
     [Fact]

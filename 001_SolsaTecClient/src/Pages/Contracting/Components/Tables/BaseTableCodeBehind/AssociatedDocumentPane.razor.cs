@@ -63,20 +63,30 @@ namespace SolsaTec.Client.Pages.Contracting.Components.Tables.BaseTableCodeBehin
 
             byte[] rawValue;
 
-            if (document is ContractRequirementDocument)
+            try
             {
-                rawValue = await HttpClient.GetByteArrayAsync(
-                    $"/Contract/{CurrentContract.ContractDetailId}/Document/{(document as ContractRequirementDocument).DocumentId}");
-            } 
-            else
-            {
-                rawValue = await HttpClient.GetByteArrayAsync(
-                    $"/Contract/{CurrentContract.ContractDetailId}/CachedDocument/{((ContractRequirementDocumentCache)document).DocumentId}");
+                if (document is ContractRequirementDocument)
+                {
+                    rawValue = await HttpClient.GetByteArrayAsync(
+                        $"/Contract/{CurrentContract.ContractDetailId}/Document/{(document as ContractRequirementDocument).DocumentId}");
+                } 
+                else
+                {
+                    rawValue = await HttpClient.GetByteArrayAsync(
+                        $"/Contract/{CurrentContract.ContractDetailId}/CachedDocument/{((ContractRequirementDocumentCache)document).DocumentId}");
+                }
+                
+                await FileHelper.SaveFile(rawValue, document.DocumentTitle, document.ContentType);
             }
-            
-            await FileHelper.SaveFile(rawValue, document.DocumentTitle, document.ContentType);
-            LoadingDownload = false;
-            Disabled = false;
+            catch (Exception)
+            {
+                ErrorOccurred = true;
+            }
+            finally
+            {
+                LoadingDownload = false;
+                Disabled = false;
+            }
         }
 
         internal async Task ViewDocument(IContractRequirementDocument document)
